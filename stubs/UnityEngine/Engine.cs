@@ -18,6 +18,8 @@ namespace UnityEngine
 		private static float _fixedAccumulator;
 		private static string _projectPath;
 
+		static Engine() { NativePlugins.Register(); }
+
 		public const float FIXED_STEP = 0.02f;
 		public const float FRAME_TIME = 1f / 60f;
 
@@ -78,6 +80,7 @@ namespace UnityEngine
 		{
 			Input.BeginFrame();
 			Time.BeginFrame(FRAME_TIME);
+			NativePlugins.Deliver();
 			_fixedAccumulator += FRAME_TIME;
 			while (_fixedAccumulator >= FIXED_STEP - 1e-6f)
 			{
@@ -186,7 +189,8 @@ namespace UnityEngine
 			try { return m.Invoke(b, args); }
 			catch (TargetInvocationException e)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				// as in Unity, a script's exception is logged and the frame goes on
+				Debug.LogException(e.InnerException);
 				return null;
 			}
 		}
@@ -374,6 +378,16 @@ namespace UnityEngine
 			{
 				IList copy = (IList)Activator.CreateInstance(value.GetType());
 				foreach (object item in list) copy.Add(Remap(item, map));
+				return copy;
+			}
+			if (value != null && !value.GetType().IsValueType && value.GetType().IsSerializable && !(value is string) && !(value is Delegate))
+			{
+				// Unity copies a serialisable class field by value
+				object copy = Activator.CreateInstance(value.GetType(), true);
+				foreach (FieldInfo f in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (!f.IsNotSerialized) f.SetValue(copy, Remap(f.GetValue(value), map));
+				}
 				return copy;
 			}
 			return value;

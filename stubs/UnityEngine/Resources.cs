@@ -121,8 +121,14 @@ namespace UnityEngine
 			throw new TypeLoadException("prefab component " + name);
 		}
 
-		private static void Set(Component c, string key, string value)
+		private static void Set(object c, string key, string value)
 		{
+			int dot = key.IndexOf('.');
+			if (dot > 0)
+			{
+				Set(c.GetType().GetField(key.Substring(0, dot)).GetValue(c), key.Substring(dot + 1), value);
+				return;
+			}
 			FieldInfo f = c.GetType().GetField(key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (f != null) { f.SetValue(c, Parse(f.FieldType, value)); return; }
 			PropertyInfo p = c.GetType().GetProperty(key);

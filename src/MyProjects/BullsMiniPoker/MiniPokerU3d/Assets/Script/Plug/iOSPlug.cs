@@ -13,6 +13,11 @@ public class iOSPlug : MonoBehaviour, IPlug
 
     bool _isInit = false;
 
+    void Awake()
+    {
+        _instance = this;
+    }
+
     public bool Init()
     {
         if (_isInit) {
