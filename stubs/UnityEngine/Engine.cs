@@ -53,11 +53,15 @@ namespace UnityEngine
 
 		public static string LoadedLevelName { get; private set; }
 
-		/// Destroys every object and loads the named scene at once (a fresh start of the game).
+		/// Destroys the scene's objects and loads the named scene at once. What the game keeps with
+		/// DontDestroyOnLoad stays, as it does through a scene load: the game's statics point at it.
 		public static void Reset(string scene)
 		{
-			foreach (GameObject go in _objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-			_objects.Clear();
+			// what an OnDestroy makes while the scene is torn down goes in the next pass
+			for (int pass = 0; pass < 3; pass++)
+			{
+				foreach (GameObject go in _objects.ToArray()) if (go.transform.parent == null && !go._keepOnLoad) DestroyNow(go);
+			}
 			_pendingDestroy.Clear();
 			Input.Clear();
 			Time.Reset();
