@@ -57,12 +57,18 @@ public static class ScreenText
 				if (b is Enemy)
 				{
 					Enemy enemy = (Enemy)b;
-					byte[] pattern = (byte[])typeof(Enemy).GetField("_pattern", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(enemy);
+					byte[] pattern = PatternOf(enemy);
 					text.AppendFormat(" {0} {1} pattern {2}", enemy._Type, enemy.State, pattern == null ? "-" : string.Join("-", pattern));
 				}
 				text.AppendLine();
 			}
 		}
 		return text.ToString();
+	}
+
+	/// The pattern that hits the enemy (its sign draws nothing: Sign.Create is empty).
+	public static byte[] PatternOf(Enemy enemy)
+	{
+		return (byte[])typeof(Enemy).GetField("_pattern", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(enemy);
 	}
 }

@@ -4,8 +4,6 @@ using Xunit;
 /// The battle run by BattleLogic as BattleScene sets it up, over frames.
 public class BattleTests : Fresh
 {
-	private static void Type(string line) { Program.Run(line.Split(' ')); }
-
 	[Fact]
 	public void EnemiesSpawnClimbAndEachClimbCostsALifeUntilTheBattleFails()
 	{

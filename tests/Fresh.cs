@@ -1,7 +1,7 @@
 using System.IO;
 using UnityEngine;
 
-/// Starts every test on an empty world with its own saves file.
+/// Starts every test with no scene loaded (what the game keeps with DontDestroyOnLoad stays) and its own saves file.
 public abstract class Fresh
 {
 	protected Fresh()
@@ -10,12 +10,6 @@ public abstract class Fresh
 		Engine.Reset(null);
 	}
 
-	/// One finger pressed in one frame and lifted in the next.
-	protected static void Tap(float x, float y)
-	{
-		Input.FingerDown(0, new Vector2(x, y));
-		Engine.Frame();
-		Input.FingerUp(0);
-		Engine.Frame();
-	}
+	/// One typed line of the player.
+	protected static void Type(string line) { Program.Run(line.Split(' ')); }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,8 +11,6 @@ public class SceneTests : Fresh
 	{
 		Engine.LogPrinted = line => _log.Add(line);
 	}
-
-	private static void Type(string line) { Program.Run(line.Split(' ')); }
 
 	private static Vector2 PadButton(int index)
 	{
@@ -67,10 +64,9 @@ public class SceneTests : Fresh
 		Type("wait 5");
 
 		Enemy target = null;
-		foreach (Enemy enemy in GameObject.Find("battle").transform.root.GetComponentsInChildren<Enemy>()) { target = enemy; }
 		foreach (GameObject root in Engine.RootObjects()) foreach (Enemy enemy in root.GetComponentsInChildren<Enemy>()) if (enemy.State == ENEMY_STATE.Forward) target = enemy;
 		Assert.NotNull(target);
-		byte[] pattern = (byte[])typeof(Enemy).GetField("_pattern", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+		byte[] pattern = ScreenText.PatternOf(target);
 		string drag = "drag";
 		foreach (byte b in pattern) drag += " " + PadButton(b).x + " " + PadButton(b).y;
 		int kills = logic.EnemyKillCount;

@@ -23,7 +23,6 @@ public class AdmobPlug
 
 	public void RequestBanner()
 	{
-		State = STATE_ADMOB.Request;
 		// the request cannot reach an ad network
 		State = STATE_ADMOB.Fail;
 	}

@@ -13,7 +13,7 @@ namespace UnityEngine
 	{
 		private static readonly List<GameObject> _objects = new List<GameObject>();
 		private static readonly List<Object> _pendingDestroy = new List<Object>();
-		private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 		private static string _pendingScene;
 		private static float _fixedAccumulator;
 		private static string _projectPath;
@@ -170,7 +170,7 @@ namespace UnityEngine
 
 		internal static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + "." + name;
+			(Type, string) key = (type, name);
 			MethodInfo m;
 			if (_methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && m == null; t = t.BaseType)
@@ -293,7 +293,6 @@ namespace UnityEngine
 				{
 					if (co._done || !b.Alive) continue;
 					if (co._waitFor is Coroutine && !((Coroutine)co._waitFor)._done) continue;
-					if (co._waitUntil > Time.time) continue;
 					Step(co);
 				}
 				b._coroutines.RemoveAll(c => c._done);
@@ -319,7 +318,6 @@ namespace UnityEngine
 				object y = top.Current;
 				if (y is IEnumerator) { co._stack.Push((IEnumerator)y); continue; }
 				if (y is Coroutine) co._waitFor = y;
-				if (y is WaitForSeconds) co._waitUntil = Time.time + ((WaitForSeconds)y)._seconds;
 				return;
 			}
 		}
@@ -403,11 +401,7 @@ namespace UnityEngine
 		public static float deltaTime;
 		public static float time { get; private set; }
 		public static float timeScale = 1f;
-		public static float fixedDeltaTime = Engine.FIXED_STEP;
-		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
-		internal static void BeginFrame(float dt) { time += dt * timeScale; realtimeSinceStartup += dt; frameCount++; }
+		internal static void BeginFrame(float dt) { time += dt * timeScale; }
 		internal static void Reset() { time = 0; deltaTime = 0; }
 	}
 
@@ -415,8 +409,6 @@ namespace UnityEngine
 	{
 		public static int width = 640;
 		public static int height = 1136;
-		public static bool autorotateToLandscapeLeft, autorotateToLandscapeRight, autorotateToPortrait, autorotateToPortraitUpsideDown;
-		public static int sleepTimeout;
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android }
@@ -428,12 +420,10 @@ namespace UnityEngine
 		private static LogCallback _logCallback;
 		public static RuntimePlatform platform = RuntimePlatform.IPhonePlayer;
 		public static int targetFrameRate = -1;
-		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
 		public static void LoadLevel(string name) { Engine.RequestScene(name); }
 		public static void OpenURL(string url) { Debug.Print("OpenURL: " + url); }
 		public static void RegisterLogCallback(LogCallback callback) { _logCallback = callback; }
-		public static void Quit() { Debug.Print("Quit"); }
 		internal static void Report(string message, string stack, LogType type) { if (_logCallback != null) _logCallback(message, stack, type); }
 	}
 
@@ -448,7 +438,6 @@ namespace UnityEngine
 		}
 		public static void Log(object message) { Write(message, LogType.Log); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning); }
-		public static void LogError(object message) { Write(message, LogType.Error); }
 		public static void LogException(Exception e) { Write(e.ToString(), LogType.Exception); }
 	}
 
@@ -471,16 +460,12 @@ namespace UnityEngine
 		private static Touch[] _touches = new Touch[0];
 
 		public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
-		public static int touchCount { get { return _touches.Length; } }
-		public static Touch GetTouch(int index) { return _touches[index]; }
-		public static bool multiTouchEnabled = true;
 
 		public static Vector3 mousePosition { get { return _touches.Length > 0 ? (Vector3)_touches[0].position : Vector3.zero; } }
 		public static bool GetMouseButtonDown(int b) { return b == 0 && _touches.Length > 0 && _touches[0].phase == TouchPhase.Began; }
 		public static bool GetMouseButtonUp(int b) { return b == 0 && _touches.Length > 0 && _touches[0].phase == TouchPhase.Ended; }
 		public static bool GetMouseButton(int b) { return b == 0 && _touches.Length > 0 && _touches[0].phase != TouchPhase.Ended; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKey(KeyCode key) { return false; }
 
 		/// A finger touching the screen at a point (pixels, origin bottom left).
 		public static void FingerDown(int id, Vector2 point) { _fingers.Add(new Finger { id = id, position = point, previous = point, isNew = true }); }
@@ -565,8 +550,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0) { float v; return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue; }
 		public static void SetFloat(string key, float value) { SetString(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	/// Layer names come from the project's ProjectSettings/layers.txt ("index name" a line).
@@ -590,12 +573,6 @@ namespace UnityEngine
 			}
 			int layer;
 			return _layers.TryGetValue(name, out layer) ? layer : -1;
-		}
-		public static string LayerToName(int layer)
-		{
-			NameToLayer("");
-			foreach (KeyValuePair<string, int> p in _layers) if (p.Value == layer) return p.Key;
-			return "";
 		}
 	}
 }

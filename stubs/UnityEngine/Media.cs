@@ -10,10 +10,7 @@ namespace UnityEngine
 		public string name;
 		public float speed = 1f;
 		public float normalizedTime;
-		public float weight;
-		public bool enabled;
 		public float length = 1f;
-		public float time { get { return normalizedTime * length; } set { normalizedTime = value / length; } }
 		public static implicit operator bool(AnimationState s) { return s != null; }
 	}
 
@@ -23,7 +20,6 @@ namespace UnityEngine
 		private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
 		private readonly Queue<string> _queue = new Queue<string>();
 		public string[] clips = new string[0];
-		public bool playAutomatically = true;
 
 		public string Current { get; private set; }
 
@@ -37,16 +33,12 @@ namespace UnityEngine
 				return s;
 			}
 		}
-		public bool isPlaying { get { return Current != null; } }
-		public bool IsPlaying(string name) { return Current == name; }
-		public bool Play() { return clips.Length > 0 && Play(clips[0]); }
 		public bool Play(string name)
 		{
 			AnimationState s = this[name];
 			if (!s) return false;
 			_queue.Clear();
 			Current = name;
-			s.enabled = true;
 			return true;
 		}
 		public void CrossFade(string name) { Play(name); }
@@ -58,7 +50,6 @@ namespace UnityEngine
 			return this[name];
 		}
 		public void Stop() { Current = null; _queue.Clear(); }
-		public void Stop(string name) { if (Current == name) Stop(); }
 
 		void Update()
 		{
@@ -75,7 +66,6 @@ namespace UnityEngine
 		internal override void CopyFrom(Component source, Dictionary<Object, Object> map)
 		{
 			clips = (string[])((Animation)source).clips.Clone();
-			playAutomatically = ((Animation)source).playAutomatically;
 		}
 	}
 
@@ -104,8 +94,6 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public class GUIContent
@@ -124,8 +112,6 @@ namespace UnityEngine
 	{
 		public delegate void WindowFunction(int id);
 		public static Color contentColor = Color.white;
-		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
 		/// Texts of controls a host has pressed; each press is used once.
 		public static readonly List<string> Pressed = new List<string>();
 		/// The labels and buttons shown during the last OnGUI calls.

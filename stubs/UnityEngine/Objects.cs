@@ -36,7 +36,6 @@ namespace UnityEngine
 
 		/// Destroyed at the end of the frame.
 		public static void Destroy(Object o) { if (o) Engine.QueueDestroy(o); }
-		public static void Destroy(Object o, float delay) { if (o) Engine.QueueDestroy(o); }
 		public static void DestroyImmediate(Object o) { if (o) Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
@@ -80,7 +79,6 @@ namespace UnityEngine
 		{
 			get { return !_destroyed && !_isAsset && _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -121,11 +119,6 @@ namespace UnityEngine
 			foreach (Component c in _components) if (c.Alive && c is T) list.Add((T)c);
 			return list.ToArray();
 		}
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : null;
-		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
 		{
 			List<T> list = new List<T>();
@@ -148,7 +141,6 @@ namespace UnityEngine
 		}
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -178,12 +170,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string t) { return FindGameObjectWithTag(t); }
-		public static GameObject FindGameObjectWithTag(string t)
-		{
-			foreach (GameObject go in Engine.Objects()) if (go.activeInHierarchy && go.tag == t) return go;
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -197,10 +183,8 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() where T : Component { return _gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() where T : Component { return _gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessage(methodName, value, options); }
-		public bool CompareTag(string t) { return _gameObject.tag == t; }
 		public Collider collider { get { return _gameObject.collider; } }
 		public Renderer renderer { get { return _gameObject.renderer; } }
 		public Animation animation { get { return _gameObject.animation; } }
@@ -234,15 +218,9 @@ namespace UnityEngine
 		internal MonoBehaviour _owner;
 		internal string _name;
 		internal object _waitFor;
-		internal float _waitUntil;
 		internal bool _done;
 	}
 
-	public class WaitForSeconds
-	{
-		internal float _seconds;
-		public WaitForSeconds(float seconds) { _seconds = seconds; }
-	}
 
 	public class MonoBehaviour : Behaviour
 	{
@@ -263,17 +241,15 @@ namespace UnityEngine
 			foreach (Coroutine c in _coroutines) if (c._name == methodName) c._done = true;
 		}
 		public void StopAllCoroutines() { foreach (Coroutine c in _coroutines) c._done = true; }
-		public void Invoke(string methodName, float time) { Engine.Call(this, methodName, null); }
-		public static void print(object message) { Debug.Log(message); }
 
 		internal override void CopyFrom(Component source, Dictionary<Object, Object> map)
 		{
-			// Unity copies the serialised fields: the public ones and those marked [SerializeField].
+			// Unity copies the serialised fields: the public ones.
 			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+					if (f.IsNotSerialized) continue;
 					f.SetValue(this, Engine.Remap(f.GetValue(source), map));
 				}
 			}
@@ -281,10 +257,6 @@ namespace UnityEngine
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)]
-	public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -317,7 +289,6 @@ namespace UnityEngine
 		public int childCount { get { return _children.Count; } }
 		public Transform GetChild(int index) { return _children[index]; }
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.parent = null; }
 
 		public Transform Find(string path)
 		{
@@ -332,7 +303,6 @@ namespace UnityEngine
 			return t;
 		}
 		public Transform FindChild(string path) { return Find(path); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -345,8 +315,6 @@ namespace UnityEngine
 			q = Quaternion.Inverse(localRotation) * q;
 			return new Vector3(Div(q.x, localScale.x), Div(q.y, localScale.y), Div(q.z, localScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public Vector3 position
 		{
@@ -380,11 +348,6 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-		public void Translate(Vector3 t, Space relativeTo = Space.Self)
-		{
-			position += relativeTo == Space.Self ? rotation * t : t;
-		}
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
 		public void LookAt(Vector3 target, Vector3 worldUp)
 		{
 			Vector3 d = target - position;

@@ -36,8 +36,6 @@ namespace UnityEngine
 			set { _colors = (Color[])value.Clone(); }
 		}
 		public int vertexCount { get { return _vertices.Length; } }
-		public void Clear() { _vertices = new Vector3[0]; _uv = new Vector2[0]; _colors = new Color[0]; _normals = new Vector3[0]; _triangles = new int[0]; }
-		public void RecalculateNormals() { }
 		public void RecalculateBounds()
 		{
 			if (_vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -73,16 +71,12 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		public int sortingOrder;
-		public bool castShadows, receiveShadows;
 		public Material material
 		{
 			get { if (sharedMaterial && !_owned) { sharedMaterial = new Material(sharedMaterial); _owned = true; } return sharedMaterial; }
 			set { sharedMaterial = value; _owned = true; }
 		}
 		private bool _owned;
-		public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
-		public Material[] sharedMaterials { get { return new[] { sharedMaterial }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
 		internal override void CopyFrom(Component source, Dictionary<Object, Object> map)
 		{
 			Renderer r = (Renderer)source;
@@ -91,11 +85,9 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
@@ -131,12 +123,8 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public int width, height;
 	}
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public class Texture2D : Texture { }
 
 	public class TextAsset : Object
 	{
@@ -174,16 +162,10 @@ namespace UnityEngine
 	/// Immediate-mode drawing: the vertices given since the last Begin are kept, so they can be read back.
 	public static class GL
 	{
-		public const int LINES = 1, TRIANGLES = 4, QUADS = 7;
+		public const int LINES = 1;
 		public static readonly List<Vector3> Vertices = new List<Vector3>();
 		public static void Begin(int mode) { Vertices.Clear(); }
-		public static void End() { }
 		public static void Vertex(Vector3 v) { Vertices.Add(v); }
-		public static void Vertex3(float x, float y, float z) { Vertices.Add(new Vector3(x, y, z)); }
-		public static void Color(Color c) { }
-		public static void PushMatrix() { }
-		public static void PopMatrix() { }
-		public static void LoadOrtho() { }
 	}
 
 	public class Camera : Behaviour
@@ -217,8 +199,6 @@ namespace UnityEngine
 
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 		public float aspect { get { Rect p = pixelRect; return p.width / p.height; } }
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
 
 		/// The point in camera space (x right, y up, z forward) scaled to the view: -1..1 across, z the depth.
 		public Vector3 WorldToViewportPoint(Vector3 world)

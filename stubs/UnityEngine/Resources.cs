@@ -46,7 +46,7 @@ namespace UnityEngine
 		{
 			switch (Path.GetExtension(file).ToLowerInvariant())
 			{
-			case ".png": case ".jpg": case ".tga": return new Texture2D(0, 0);
+			case ".png": case ".jpg": case ".tga": return new Texture2D();
 			case ".mat": return new Material(File.ReadAllText(file).Trim());
 			case ".wav": case ".ogg": case ".mp3": return new AudioClip();
 			case ".ttf": case ".fontsettings": return new Font { material = new Material("font") };
@@ -102,11 +102,6 @@ namespace UnityEngine
 			switch (key)
 			{
 			case "position": go.transform.localPosition = (Vector3)Parse(typeof(Vector3), value); break;
-			case "rotation": go.transform.localEulerAngles = (Vector3)Parse(typeof(Vector3), value); break;
-			case "scale": go.transform.localScale = (Vector3)Parse(typeof(Vector3), value); break;
-			case "layer": go.layer = LayerMask.NameToLayer(value); break;
-			case "tag": go.tag = value; break;
-			case "active": go._activeSelf = bool.Parse(value); break;
 			default: throw new FormatException("unknown prefab setting " + key);
 			}
 		}

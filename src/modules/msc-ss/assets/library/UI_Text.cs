@@ -156,12 +156,13 @@ public class UIText : UIBoard
     //<w> breaks the line; wrapping keeps each line within the wordwrap width
     protected string MakeLines(string text)
     {
-        string[] lines = (text ?? "").Replace("<w>", "\n").Split('\n');
+        string broken = (text ?? "").Replace("<w>", "\n");
         if (_lastIsWordwrap == false || _lastWordwrapWidth <= 0.0f)
         {
-            return string.Join("\n", lines);
+            return broken;
         }
 
+        string[] lines = broken.Split('\n');
         int limit = Mathf.Max(1, (int)(_lastWordwrapWidth / (GLYPH_WIDTH * _Size.x)));
         System.Text.StringBuilder result = new System.Text.StringBuilder();
         for (int i = 0; i < lines.Length; i++)
