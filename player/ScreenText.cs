@@ -66,7 +66,7 @@ public static class ScreenText
 		return text.ToString();
 	}
 
-	/// The pattern that hits the enemy (its sign draws nothing: Sign.Create is empty).
+	/// The pattern that hits the enemy, the one its sign draws.
 	public static byte[] PatternOf(Enemy enemy)
 	{
 		return (byte[])typeof(Enemy).GetField("_pattern", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(enemy);

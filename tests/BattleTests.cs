@@ -1,30 +1,325 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// The battle run by BattleLogic as BattleScene sets it up, over frames.
 public class BattleTests : Fresh
 {
-	[Fact]
-	public void EnemiesSpawnClimbAndEachClimbCostsALifeUntilTheBattleFails()
+	/// A battle of theme 1 at a level index on Hard (no help pages): the tap on the ready image starts it.
+	private static BattleLogic StartBattle(int level, CHARACTER_TYPE character = CHARACTER_TYPE.Novice, int theme = 0)
 	{
+		PlayerPrefsCrypt.SetInt("stage_lastPlay_theme", theme);
+		PlayerPrefsCrypt.SetInt("stage_lastPlay_level", level);
+		PlayerPrefsCrypt.SetInt("stage_lastPlay_char", (int)character);
+		Variable.LevelDifficulty = LEVEL_DIFFICULTY.Hard;
 		Scenes.Start("battle");
 		Type("wait 1");
-		for (int i = 0; i < 5; i++) { Type("tap 320 300"); Type("wait 1"); }
-		BattleLogic logic = GameObject.Find("battle").GetComponent<BattleLogic>();
-		Assert.Equal(STATE.Play, logic.State);
+		Type("tap 320 300");
+		return GameObject.Find("battle").GetComponent<BattleLogic>();
+	}
 
-		Type("wait 3");
-		int enemies = 0, ladders = 0;
-		foreach (GameObject root in Engine.RootObjects())
+	private static List<Enemy> Enemies(ENEMY_STATE state)
+	{
+		List<Enemy> enemies = new List<Enemy>();
+		foreach (GameObject root in Engine.RootObjects()) enemies.AddRange(root.GetComponentsInChildren<Enemy>().Where(enemy => enemy.State == state));
+		return enemies;
+	}
+
+	private static string ScreenPoint(Transform transform)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(transform.position);
+		return point.x + " " + point.y;
+	}
+
+	/// Kills the walking enemies one by one with their own patterns until the condition holds.
+	private static void KillUntil(BattleLogic logic, System.Func<bool> condition)
+	{
+		for (int i = 0; i < 120 && !condition(); i++)
 		{
-			enemies += root.GetComponentsInChildren<Enemy>().Length;
-			ladders += root.GetComponentsInChildren<Ladder>(true).Length;
+			foreach (Enemy enemy in Enemies(ENEMY_STATE.Forward)) if (!condition()) logic.AttackPattern(ScreenText.PatternOf(enemy));
+			Type("wait 0.5");
 		}
-		Assert.True(enemies > 0);
-		Assert.True(ladders > 0);
+		Assert.True(condition());
+	}
 
-		for (int i = 0; i < 120 && logic.State != STATE.Result; i++) Type("wait 1");
+	[Fact]
+	public void EnemiesSpawnInWavesClimbAndEachClimbCostsALifeUntilTheBattleFails()
+	{
+		BattleLogic logic = StartBattle(1, CHARACTER_TYPE.Knight);
+		Assert.Equal(BATTLE_STATE.Battle, logic.BattleState);
+		Type("wait 3");
+		Assert.NotEmpty(Enemies(ENEMY_STATE.Forward));
+
+		bool swarm = false, climbed = false;
+		int lives = logic.TotalLifeCount;
+		for (int i = 0; i < 1200 && logic.State != STATE.Result; i++)
+		{
+			Type("wait 0.1");
+			swarm |= logic.PartyTime > 0 && UIManager.GetEntity("img_swarm").Active;
+			climbed |= Enemies(ENEMY_STATE.Climb).Count > 0;
+			Assert.InRange(lives - logic.NowLifeCount, 0, 1);
+			lives = logic.NowLifeCount;
+			Assert.Equal("x" + lives, ((UIText)UIManager.GetEntity("text_life"))._Text);
+		}
+		Assert.True(swarm);
+		Assert.True(climbed);
+		Assert.Equal(0, logic.NowLifeCount);
 		Assert.Equal(STATE.Result, logic.State);
 		Assert.Equal(BATTLE_STATE.Fail, logic.BattleState);
+		Assert.True(UIManager.GetEntity("img_stageFail").Active);
+	}
+
+	[Fact]
+	public void APatternHitsItsEnemyEitherWayRoundAndAWrongPatternMisses()
+	{
+		BattleLogic logic = StartBattle(2, CHARACTER_TYPE.Launcher);
+		Type("wait 6");
+		Enemy target = Enemies(ENEMY_STATE.Forward).First();
+		byte[] reversed = ScreenText.PatternOf(target).Reverse().ToArray();
+		int stack = logic.NowStackCount, score = logic.Score, kills = logic.EnemyKillCount;
+
+		Assert.True(logic.AttackPattern(reversed));
+		Assert.Equal(ENEMY_STATE.Die, target.State);
+		Assert.Equal(kills + 1, logic.EnemyKillCount);
+		Assert.Equal(score + target.Score, logic.Score);
+		Assert.Equal(stack + target.Score, logic.NowStackCount);
+
+		Assert.False(logic.AttackPattern(new byte[] { 1, 2, 3, 6, 9, 8, 7, 4, 5 }));
+		Assert.Equal(kills + 1, logic.EnemyKillCount);
+	}
+
+	private static byte[] DragPattern(params int[] buttons)
+	{
+		Input.FingerDown(0, new Vector2(120 + 200 * ((buttons[0] - 1) % 3), 488 - 190 * ((buttons[0] - 1) / 3)));
+		Engine.Frame();
+		foreach (int n in buttons.Skip(1))
+		{
+			Input.FingerMove(0, new Vector2(120 + 200 * ((n - 1) % 3), 488 - 190 * ((n - 1) / 3)));
+			Engine.Frame();
+		}
+		byte[] pattern = SpellCaster.GetPattern();
+		Input.FingerUp(0);
+		Engine.Frame();
+		return pattern;
+	}
+
+	[Fact]
+	public void ADragJoinsTheMiddleButtonItSkipsUnlessItWasTouchedAlready()
+	{
+		StartBattle(0);
+		Assert.Equal(new byte[] { 7, 8, 9, 5, 1, 2, 3 }, DragPattern(7, 9, 1, 3));
+		Assert.Equal(new byte[] { 2, 1, 3 }, DragPattern(2, 1, 3));
+	}
+
+	[Fact]
+	public void TheSkillWaitsForAFullStackAndThenDoesEachCharactersSkill()
+	{
+		foreach (CHARACTER_TYPE character in System.Enum.GetValues(typeof(CHARACTER_TYPE)))
+		{
+			BattleLogic logic = StartBattle(3, character);
+			Type("wait 12");
+			List<Enemy> walking = Enemies(ENEMY_STATE.Forward);
+			Assert.True(walking.Count > 2);
+			int[] hp = walking.Select(enemy => enemy.Hp).ToArray();
+
+			logic.AttackSkill();
+			Assert.Equal(walking, Enemies(ENEMY_STATE.Forward));
+			Assert.Equal(hp, walking.Select(enemy => enemy.Hp).ToArray());
+
+			logic.SetRecoveryStack(logic.TotalStackCount);
+			int kills = logic.EnemyKillCount;
+			logic.AttackSkill();
+			Assert.Equal(0, logic.NowStackCount);
+			switch (character)
+			{
+			case CHARACTER_TYPE.Novice: Assert.All(walking, enemy => Assert.Equal(ENEMY_STATE.Backward, enemy.State)); break;
+			case CHARACTER_TYPE.Knight: Assert.All(walking, enemy => Assert.Equal(ENEMY_STATE.Stun, enemy.State)); break;
+			case CHARACTER_TYPE.Wizard: for (int i = 0; i < hp.Length; i++) Assert.Equal(hp[i] / 2, walking[i].Hp); break;
+			case CHARACTER_TYPE.Launcher: Assert.Equal(kills + 2, logic.EnemyKillCount); break;
+			case CHARACTER_TYPE.Sorceress:
+				Enemy lead = walking.First(enemy => enemy.FrontEnemy == null);
+				float before = lead.MovementProgress;
+				Type("wait 1");
+				Assert.Equal(lead._ForwardingSpeed * 0.7f, lead.MovementProgress - before, 3);
+				break;
+			case CHARACTER_TYPE.Alchemist:
+				Type("wait 1.5");
+				Assert.True(SkillEffect.GetFogActive());
+				Assert.All(walking, enemy => Assert.True(enemy.Hp < enemy.MaxHp));
+				break;
+			}
+		}
+	}
+
+	[Fact]
+	public void ItemsDropEverySixToEightKillsAndEachRoundOfThreeHoldsOneBomb()
+	{
+		ItemSpawn.Init(CHARACTER_TYPE.Novice);
+		List<DROP_ITEM> drops = new List<DROP_ITEM>();
+		int sinceLast = 0;
+		for (int kill = 0; kill < 90; kill++)
+		{
+			sinceLast++;
+			ITEM_INFO item = ItemSpawn.GetItem();
+			if (item.Type == DROP_ITEM.None) continue;
+			Assert.InRange(sinceLast, 6, 8);
+			sinceLast = 0;
+			drops.Add(item.Type);
+		}
+		for (int round = 0; round + 3 <= drops.Count; round += 3)
+		{
+			Assert.Equal(1, drops.Skip(round).Take(3).Count(type => type == DROP_ITEM.Bomb));
+		}
+	}
+
+	[Fact]
+	public void ATouchedStackItemAddsPointsAndATouchedBombHitsTheEnemiesWithinFive()
+	{
+		BattleLogic logic = StartBattle(7, CHARACTER_TYPE.Knight);
+		System.Func<DROP_ITEM, Item> dropped = type => Engine.RootObjects().SelectMany(root => root.GetComponentsInChildren<Item>()).FirstOrDefault(item => item._Type == type);
+
+		KillUntil(logic, () => dropped(DROP_ITEM.Stack) != null);
+		int stack = logic.NowStackCount;
+		Type("tap " + ScreenPoint(dropped(DROP_ITEM.Stack).transform));
+		Assert.Equal(System.Math.Min(stack + 10, logic.TotalStackCount), logic.NowStackCount);
+		Assert.Null(dropped(DROP_ITEM.Stack));
+
+		System.Func<Enemy, bool> near = enemy => Vector3.Distance(dropped(DROP_ITEM.Bomb).transform.position, enemy.transform.position) <= 5f;
+		KillUntil(logic, () => dropped(DROP_ITEM.Bomb) != null && Enemies(ENEMY_STATE.Forward).Any(near));
+		Item bomb = dropped(DROP_ITEM.Bomb);
+		List<Enemy> walking = Enemies(ENEMY_STATE.Forward);
+		bool[] hit = walking.Select(near).ToArray();
+		Type("tap " + ScreenPoint(bomb.transform));
+		Assert.Equal(hit, walking.Select(enemy => enemy.State == ENEMY_STATE.Die).ToArray());
+	}
+
+	[Fact]
+	public void ATouchedLadderFallsAndItsClimbersFallOff()
+	{
+		StartBattle(0, CHARACTER_TYPE.Knight);
+		for (int i = 0; i < 600 && Enemies(ENEMY_STATE.Climb).Count == 0; i++) Type("wait 0.1");
+		Enemy climber = Enemies(ENEMY_STATE.Climb).First();
+		Ladder ladder = climber._Line._Ladder;
+		Assert.Equal(LADDER_STATE.Complete, ladder.State);
+		Type("tap " + ScreenPoint(ladder.transform));
+		Assert.Equal(LADDER_STATE.FallDown, ladder.State);
+		Assert.Equal(ENEMY_STATE.FallOff, climber.State);
+	}
+
+	private static Enemy WaitFor(ENEMY_TYPE type)
+	{
+		System.Func<Enemy> find = () => Engine.RootObjects().SelectMany(root => root.GetComponentsInChildren<Enemy>()).FirstOrDefault(enemy => enemy._Type == type);
+		for (int i = 0; i < 600 && find() == null; i++) Type("wait 0.1");
+		Type("wait 0.5");
+		return find();
+	}
+
+	private static bool HasChild(Enemy enemy, string name)
+	{
+		return enemy.gameObject.GetComponentsInChildren<Transform>().Any(child => child.name == name);
+	}
+
+	[Fact]
+	public void ParachuteAndEngineerEnemiesOpenUpWhenTouched()
+	{
+		StartBattle(8, CHARACTER_TYPE.Knight);
+		Enemy parachute = WaitFor(ENEMY_TYPE.Parachute);
+		Assert.False(parachute.PatternSign.IsActive);
+		Assert.True(HasChild(parachute, "parachute"));
+		Type("tap " + ScreenPoint(parachute.transform));
+		Assert.Equal(ENEMY_STATE.Fall, parachute.State);
+		Assert.True(parachute.PatternSign.IsActive);
+		Assert.False(HasChild(parachute, "parachute"));
+
+		StartBattle(2, CHARACTER_TYPE.Knight, 1);
+		Enemy engineer = WaitFor(ENEMY_TYPE.Engineer);
+		Assert.False(engineer.PatternSign.IsActive);
+		Assert.True(HasChild(engineer, "effect"));
+		Type("tap " + ScreenPoint(engineer.transform));
+		Assert.True(engineer.PatternSign.IsActive);
+		Assert.False(HasChild(engineer, "effect"));
+	}
+
+	[Fact]
+	public void TheMenuAISpawnsAttacksAndCastsTheSkillOnItsOwn()
+	{
+		Scenes.Start("main");
+		HashSet<ENEMY_STATE> seen = new HashSet<ENEMY_STATE>();
+		for (int i = 0; i < 300; i++)
+		{
+			Type("wait 0.1");
+			foreach (ENEMY_STATE state in new[] { ENEMY_STATE.Forward, ENEMY_STATE.Die, ENEMY_STATE.Backward }) if (Enemies(state).Count > 0) seen.Add(state);
+			Assert.All(Enemies(ENEMY_STATE.Forward), enemy => Assert.False(enemy.PatternSign.IsActive));
+		}
+		Assert.Equal(3, seen.Count);
+		Assert.Equal(STATE.Menu, GameObject.Find("main").GetComponent<BattleLogic>().State);
+	}
+
+	[Fact]
+	public void TimeUpWithTheFieldClearIsASuccessThatOpensTheNextLevel()
+	{
+		BattleLogic logic = StartBattle(0, CHARACTER_TYPE.Knight);
+		KillUntil(logic, () => logic.State == STATE.Result);
+		Assert.Equal(BATTLE_STATE.Success, logic.BattleState);
+		Assert.True(logic.GameTimer > logic._StageInfo.PlayTime);
+		Assert.True(UIManager.GetEntity("img_stageSuccess").Active);
+		Assert.Equal(1, PlayerPrefsCrypt.GetInt("stage_lastClear_level_0", 0));
+		Assert.Equal(1, PlayerPrefsCrypt.GetInt("stage_Clear_level_0_1", 0));
+		Assert.Equal(3, PlayerPrefsCrypt.GetInt("stage_Clear_level_0_0", 0));
+	}
+
+	[Fact]
+	public void TheChallengeLevelEndsWithItsRecordsKept()
+	{
+		BattleLogic logic = StartBattle(15, CHARACTER_TYPE.Knight);
+		KillUntil(logic, () => logic.EnemyKillCount >= 3);
+		for (int i = 0; i < 1200 && logic.State != STATE.Result; i++) Type("wait 0.1");
+		Assert.Equal(BATTLE_STATE.Fail, logic.BattleState);
+		Assert.True(UIManager.GetEntity("img_stageSuccess").Active);
+		Assert.Equal(1, PlayerPrefsCrypt.GetInt("challenge_play_0", 0));
+		Assert.Equal(logic.EnemyKillCount, PlayerPrefsCrypt.GetInt("challenge_kill_0", 0));
+		Assert.Equal(logic.Score, PlayerPrefsCrypt.GetInt("challenge_score_0", 0));
+		Assert.Equal(logic.GameTimer, PlayerPrefsCrypt.GetFloat("challenge_time_0", 0f), 3);
+	}
+
+	[Fact]
+	public void AnEmitterPlaysPooledEffectsThatRiseAndFadeAndStopWhileTheBattleIsPaused()
+	{
+		StartBattle(0);
+		GameObject emitter = EffectManager.PlayEmitter("pow", new Vector3(0, 1, 4));
+		Type("wait 0.2");
+		System.Func<Effect[]> playing = () => GameObject.Find("effect_manager").GetComponentsInChildren<Effect>();
+		System.Func<float[]> heights = () => playing().Select(effect => effect.transform.position.y).ToArray();
+		System.Func<float[]> alphas = () => playing().Select(effect => effect.GetComponent<MeshFilter>().sharedMesh.colors[0].a).ToArray();
+		Assert.NotEmpty(playing());
+		Effect first = playing()[0];
+		float height = first.transform.position.y, alpha = first.GetComponent<MeshFilter>().sharedMesh.colors[0].a;
+		Type("wait 0.2");
+		Assert.True(first.transform.position.y > height);
+		Assert.True(first.GetComponent<MeshFilter>().sharedMesh.colors[0].a < alpha);
+
+		Type("tap 603 1099");
+		float[] pausedHeights = heights(), pausedAlphas = alphas();
+		Type("wait 0.5");
+		Assert.Equal(pausedHeights, heights());
+		Assert.Equal(pausedAlphas, alphas());
+
+		Type("tap 320 508");
+		Type("wait 2");
+		Assert.Empty(playing());
+		Assert.True(emitter == null);
+	}
+
+	[Fact]
+	public void TheHerosShadowStaysOnTheGroundBelowIt()
+	{
+		StartBattle(0);
+		Type("wait 2");
+		Transform hero = GameObject.Find("hero").transform;
+		ShadowPlacer shadow = hero.gameObject.GetComponentsInChildren<ShadowPlacer>()[0];
+		Assert.Equal(2.01f, shadow.transform.position.y, 3);
+		Assert.Equal(hero.position.x, shadow.transform.position.x, 3);
+		Assert.Equal(1f - hero.position.y / 10f, shadow.GetComponent<MeshFilter>().sharedMesh.colors[0].a, 3);
 	}
 }

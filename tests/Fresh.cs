@@ -8,6 +8,9 @@ public abstract class Fresh
 	{
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "castleofduck-tests", System.Guid.NewGuid() + ".txt");
 		Engine.Reset(null);
+		Random.seed = 7;
+		Variable.LevelDifficulty = LEVEL_DIFFICULTY.Normal;
+		Variable.IsBattleScene = Variable.IsBattleSuccess = Variable.IsHaveReplay = false;
 	}
 
 	/// One typed line of the player.

@@ -55,7 +55,6 @@ public class SceneTests : Fresh
 	[Fact]
 	public void ABattleOpensWithHelpAndReadyAndACastKillsTheEnemyShowingThatPattern()
 	{
-		Random.seed = 7;
 		Scenes.Start("battle");
 		Type("wait 1");
 		Assert.True(UIManager.GetEntity("img_help_0").Active);
