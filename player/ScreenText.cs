@@ -1,4 +1,4 @@
-// What the screen shows, as text: the active UI entities, the music, and the world objects a player sees.
+// What the screen shows, as text: the active UI entities, the console window's lines, the music, and the world objects a player sees.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
@@ -34,6 +34,8 @@ public static class ScreenText
 			if (board._IsButton) text.Append(" button");
 			text.AppendLine();
 		}
+
+		for (int i = 0; i < GUI.Shown.Count; i++) text.AppendFormat("console {0} colour {1}\n", GUI.Shown[i], GUI.ShownColours[i]);
 
 		GameObject audio = GameObject.Find("audio");
 		if (audio)

@@ -6,19 +6,6 @@ using Xunit;
 /// The battle run by BattleLogic as BattleScene sets it up, over frames.
 public class BattleTests : Fresh
 {
-	/// A battle of theme 1 at a level index on Hard (no help pages): the tap on the ready image starts it.
-	private static BattleLogic StartBattle(int level, CHARACTER_TYPE character = CHARACTER_TYPE.Novice, int theme = 0)
-	{
-		PlayerPrefsCrypt.SetInt("stage_lastPlay_theme", theme);
-		PlayerPrefsCrypt.SetInt("stage_lastPlay_level", level);
-		PlayerPrefsCrypt.SetInt("stage_lastPlay_char", (int)character);
-		Variable.LevelDifficulty = LEVEL_DIFFICULTY.Hard;
-		Scenes.Start("battle");
-		Type("wait 1");
-		Type("tap 320 300");
-		return GameObject.Find("battle").GetComponent<BattleLogic>();
-	}
-
 	private static List<Enemy> Enemies(ENEMY_STATE state)
 	{
 		List<Enemy> enemies = new List<Enemy>();

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -53,7 +54,7 @@ public class SceneTests : Fresh
 	}
 
 	[Fact]
-	public void ABattleOpensWithHelpAndReadyAndACastKillsTheEnemyShowingThatPattern()
+	public void ABattleOpensWithHelpAndReadyACastKillsTheEnemyShowingThatPatternAndAFullStackCastsTheSkill()
 	{
 		Scenes.Start("battle");
 		Type("wait 1");
@@ -69,9 +70,122 @@ public class SceneTests : Fresh
 		string drag = "drag";
 		foreach (byte b in pattern) drag += " " + PadButton(b).x + " " + PadButton(b).y;
 		int kills = logic.EnemyKillCount;
+		logic.SetRecoveryStack(logic.TotalStackCount - 1);
 		Type(drag);
 		Type("wait 0.5");
 		Assert.True(logic.EnemyKillCount > kills);
+		Assert.True(UIManager.GetEntity("button_skillActive").Active);
+
+		List<Enemy> walking = new List<Enemy>();
+		foreach (GameObject root in Engine.RootObjects()) foreach (Enemy enemy in root.GetComponentsInChildren<Enemy>()) if (enemy.State == ENEMY_STATE.Forward) walking.Add(enemy);
+		Type("tap 320 620");
+		Assert.Equal(0, logic.NowStackCount);
+		Assert.All(walking, enemy => Assert.Equal(ENEMY_STATE.Backward, enemy.State));
 		NoExceptions();
+	}
+
+	[Fact]
+	public void PauseHoldsTheBattleResumeGoesOnResetStartsOverAndMenuLeaves()
+	{
+		BattleLogic logic = StartBattle(1);
+		Type("wait 5");
+		Type("tap 603 1099");
+		Assert.Equal(STATE.Pause, logic.State);
+		Assert.True(UIManager.GetEntity("button_resume").Active);
+		float timer = logic.GameTimer;
+		Type("wait 1");
+		Assert.Equal(timer, logic.GameTimer);
+
+		Type("tap 485 53");
+		Assert.False(Audio.IsTurnUpMusic);
+		Type("tap 485 53");
+		Assert.True(Audio.IsTurnUpMusic);
+		Type("tap 385 53");
+		Assert.True(UIManager.GetEntity("img_help_0").Active);
+		Type("tap 320 300");
+		Assert.False(UIManager.GetEntity("img_help_0").Active);
+		Assert.True(UIManager.GetEntity("img_help_1").Active);
+		for (int i = 0; i < 8 && UIManager.GetEntity("help_pin").Active; i++) Type("tap 320 300");
+
+		Type("tap 320 508");
+		Assert.Equal(STATE.Play, logic.State);
+		Type("wait 1");
+		Assert.True(logic.GameTimer > timer);
+
+		Type("pause");
+		Assert.Equal(STATE.Pause, logic.State);
+		Type("resume");
+		Type("wait 1");
+		Assert.Equal(STATE.Pause, logic.State);
+		Type("tap 320 348");
+		Assert.Equal(0, logic.GameTimer);
+		Assert.Equal(BATTLE_STATE.Intro, logic.BattleState);
+		Assert.True(UIManager.GetEntity("img_ready").Active);
+
+		Type("wait 1");
+		Type("tap 320 300");
+		Type("tap 603 1099");
+		Type("wait 1");
+		Type("tap 320 188");
+		Type("wait 3");
+		Assert.Equal("main", Engine.LoadedLevelName);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void EverplayRecordsPausesWithTheGameStopsWithMetadataAtAResetAndPlaysTheLastRecording()
+	{
+		StartBattle(0);
+		Type("wait 1");
+		Type("tap 37 1099");
+		Assert.True(Everyplay.IsRecording());
+		Type("tap 603 1099");
+		Assert.True(Everyplay.IsPaused());
+		Type("wait 1");
+		Type("tap 320 508");
+		Assert.True(Everyplay.IsRecording());
+
+		Type("tap 603 1099");
+		Type("wait 1");
+		Type("tap 320 348");
+		Assert.False(Everyplay.IsRecording() || Everyplay.IsPaused());
+		Assert.Equal(1, Everyplay.Metadata["Theme"]);
+		Assert.Equal("Hard", Everyplay.Metadata["Difficulty"]);
+
+		int plays = Everyplay.PlayCount;
+		Type("wait 1");
+		Type("tap 320 300");
+		Type("tap 603 1099");
+		Type("wait 1");
+		Type("tap 285 53");
+		Assert.Equal(plays + 1, Everyplay.PlayCount);
+	}
+
+	[Fact]
+	public void TheConsoleCollectsLogsInColourCollapsesShowsStacksAndAThreeFingerTapTogglesIt()
+	{
+		Scenes.Start("main");
+		Type("wait 1");
+		Debug.LogWarning("low ink");
+		Debug.LogWarning("low ink");
+		Debug.Log("hello");
+		Type("wait 0.1");
+		Assert.Equal(2, GUI.Shown.Count(line => line == "low ink"));
+		Assert.Equal(Color.yellow, GUI.ShownColours[GUI.Shown.IndexOf("low ink")]);
+		Assert.Equal(Color.white, GUI.ShownColours[GUI.Shown.IndexOf("hello")]);
+
+		GUI.Press("collapse");
+		Type("wait 0.1");
+		Type("wait 0.1");
+		Assert.Equal(1, GUI.Shown.Count(line => line == "low ink"));
+		GUI.Press("log stack");
+		Type("wait 0.1");
+		Type("wait 0.1");
+		Assert.Contains(GUI.Shown, line => line.Contains("TheConsoleCollectsLogs"));
+
+		Type("tap 200 800 320 800 440 800");
+		Assert.Empty(GUI.Shown);
+		Type("tap 200 800 320 800 440 800");
+		Assert.Contains("hello", GUI.Shown);
 	}
 }

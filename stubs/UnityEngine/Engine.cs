@@ -98,6 +98,8 @@ namespace UnityEngine
 			CallAll("Update");
 			StepCoroutines();
 			CallAll("LateUpdate");
+			GUI.Shown.Clear();
+			GUI.ShownColours.Clear();
 			CallAll("OnGUI");
 			EndFrame();
 		}

@@ -114,7 +114,7 @@ namespace UnityEngine
 		public static Color contentColor = Color.white;
 		/// Texts of controls a host has pressed; each press is used once.
 		public static readonly List<string> Pressed = new List<string>();
-		/// The labels and buttons shown during the last OnGUI calls.
+		/// The labels and buttons shown during the last frame's OnGUI calls.
 		public static readonly List<string> Shown = new List<string>();
 		/// The content colour each shown control had.
 		public static readonly List<Color> ShownColours = new List<Color>();
@@ -127,8 +127,6 @@ namespace UnityEngine
 	{
 		public static Rect Window(int id, Rect rect, GUI.WindowFunction func, string title, params GUILayoutOption[] options)
 		{
-			GUI.Shown.Clear();
-			GUI.ShownColours.Clear();
 			func(id);
 			return rect;
 		}
