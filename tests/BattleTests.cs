@@ -78,11 +78,11 @@ public class BattleTests : Fresh
 
 	private static byte[] DragPattern(params int[] buttons)
 	{
-		Input.FingerDown(0, new Vector2(120 + 200 * ((buttons[0] - 1) % 3), 488 - 190 * ((buttons[0] - 1) / 3)));
+		Input.FingerDown(0, PadButton(buttons[0]));
 		Engine.Frame();
 		foreach (int n in buttons.Skip(1))
 		{
-			Input.FingerMove(0, new Vector2(120 + 200 * ((n - 1) % 3), 488 - 190 * ((n - 1) / 3)));
+			Input.FingerMove(0, PadButton(n));
 			Engine.Frame();
 		}
 		byte[] pattern = SpellCaster.GetPattern();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -5,8 +6,12 @@ using UnityEngine;
 /// the values passed between scenes and the stand-ins' states as at launch.
 public abstract class Fresh
 {
+	/// The log lines printed during the test.
+	protected readonly List<string> _log = new List<string>();
+
 	protected Fresh()
 	{
+		Engine.LogPrinted = line => _log.Add(line);
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "castleofduck-tests", System.Guid.NewGuid() + ".txt");
 		Engine.Reset(null);
 		Random.seed = 7;
@@ -18,6 +23,14 @@ public abstract class Fresh
 
 	/// One typed line of the player.
 	protected static void Type(string line) { Program.Run(line.Split(' ')); }
+
+	/// The screen point of pad button n (1 to 9).
+	protected static Vector2 PadButton(int index)
+	{
+		return new Vector2(120 + 200 * ((index - 1) % 3), 488 - 190 * ((index - 1) / 3));
+	}
+
+	protected static string PopupText() { return UIManager.GetEntity("popup_text").GetComponent<TextMesh>().text; }
 
 	/// A battle at a theme and level index on Hard (no help pages): the tap on the ready image starts it.
 	protected static BattleLogic StartBattle(int level, CHARACTER_TYPE character = CHARACTER_TYPE.Novice, int theme = 0)

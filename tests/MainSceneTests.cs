@@ -8,16 +8,7 @@ using Xunit;
 /// The main scene loaded as the player loads it, driven by taps and drags at screen points.
 public class MainSceneTests : Fresh
 {
-	private readonly List<string> _log = new List<string>();
-
-	public MainSceneTests()
-	{
-		Engine.LogPrinted = line => _log.Add(line);
-	}
-
 	private static bool Shown(string entity) { return UIManager.GetEntity(entity).Active; }
-
-	private static string PopupText() { return UIManager.GetEntity("popup_text").GetComponent<TextMesh>().text; }
 
 	private static string TextOf(string entity) { return ((UIText)UIManager.GetEntity(entity))._Text; }
 

@@ -6,18 +6,6 @@ using Xunit;
 /// The scenes loaded as the player loads them, driven by the player's typed lines.
 public class SceneTests : Fresh
 {
-	private readonly List<string> _log = new List<string>();
-
-	public SceneTests()
-	{
-		Engine.LogPrinted = line => _log.Add(line);
-	}
-
-	private static Vector2 PadButton(int index)
-	{
-		return new Vector2(120 + 200 * ((index - 1) % 3), 488 - 190 * ((index - 1) / 3));
-	}
-
 	private void NoExceptions() { Assert.DoesNotContain(_log, line => line.StartsWith("Exception")); }
 
 	[Fact]

@@ -3,11 +3,6 @@ using Xunit;
 
 public class ShopTests : Fresh
 {
-	private static string PopupText()
-	{
-		return UIManager.GetEntity("popup_text").GetComponent<TextMesh>().text;
-	}
-
 	[Fact]
 	public void BuyingACharacterReachesTheStoreAndEndsInTheFailurePopup()
 	{
