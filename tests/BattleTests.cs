@@ -58,13 +58,14 @@ public class BattleTests : Fresh
 	}
 
 	[Fact]
-	public void APatternHitsItsEnemyEitherWayRoundAndAWrongPatternMisses()
+	public void APatternHitsItsEnemyEitherWayRoundAndWigglesTheCameraAndAWrongPatternMisses()
 	{
 		BattleLogic logic = StartBattle(2, CHARACTER_TYPE.Launcher);
 		Type("wait 6");
 		Enemy target = Enemies(ENEMY_STATE.Forward).First();
 		byte[] reversed = ScreenText.PatternOf(target).Reverse().ToArray();
 		int stack = logic.NowStackCount, score = logic.Score, kills = logic.EnemyKillCount;
+		Vector3 camera = Camera.main.transform.position;
 
 		Assert.True(logic.AttackPattern(reversed));
 		Assert.Equal(ENEMY_STATE.Die, target.State);
@@ -74,6 +75,11 @@ public class BattleTests : Fresh
 
 		Assert.False(logic.AttackPattern(new byte[] { 1, 2, 3, 6, 9, 8, 7, 4, 5 }));
 		Assert.Equal(kills + 1, logic.EnemyKillCount);
+
+		Type("wait 0.1");
+		Assert.NotEqual(camera, Camera.main.transform.position);
+		Type("wait 0.5");
+		Assert.Equal(camera, Camera.main.transform.position);
 	}
 
 	private static byte[] DragPattern(params int[] buttons)

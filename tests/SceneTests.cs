@@ -121,7 +121,7 @@ public class SceneTests : Fresh
 	}
 
 	[Fact]
-	public void EverplayRecordsPausesWithTheGameStopsWithMetadataAtAResetAndPlaysTheLastRecording()
+	public void EveryplayRecordsPausesWithTheGameStopsWithMetadataAtAResetAndPlaysTheLastRecording()
 	{
 		StartBattle(0);
 		Type("wait 1");
