@@ -6,13 +6,6 @@ using Xunit;
 /// The battle run by BattleLogic as BattleScene sets it up, over frames.
 public class BattleTests : Fresh
 {
-	private static List<Enemy> Enemies(ENEMY_STATE state)
-	{
-		List<Enemy> enemies = new List<Enemy>();
-		foreach (GameObject root in Engine.RootObjects()) enemies.AddRange(root.GetComponentsInChildren<Enemy>().Where(enemy => enemy.State == state));
-		return enemies;
-	}
-
 	private static string ScreenPoint(Transform transform)
 	{
 		Vector3 point = Camera.main.WorldToScreenPoint(transform.position);
@@ -43,7 +36,7 @@ public class BattleTests : Fresh
 		for (int i = 0; i < 1200 && logic.State != STATE.Result; i++)
 		{
 			Type("wait 0.1");
-			swarm |= logic.PartyTime > 0 && UIManager.GetEntity("img_swarm").Active;
+			swarm |= logic.PartyTime > 0 && Shown("img_swarm");
 			climbed |= Enemies(ENEMY_STATE.Climb).Count > 0;
 			Assert.InRange(lives - logic.NowLifeCount, 0, 1);
 			lives = logic.NowLifeCount;
@@ -54,7 +47,7 @@ public class BattleTests : Fresh
 		Assert.Equal(0, logic.NowLifeCount);
 		Assert.Equal(STATE.Result, logic.State);
 		Assert.Equal(BATTLE_STATE.Fail, logic.BattleState);
-		Assert.True(UIManager.GetEntity("img_stageFail").Active);
+		Assert.True(Shown("img_stageFail"));
 	}
 
 	[Fact]
@@ -256,7 +249,7 @@ public class BattleTests : Fresh
 		KillUntil(logic, () => logic.State == STATE.Result);
 		Assert.Equal(BATTLE_STATE.Success, logic.BattleState);
 		Assert.True(logic.GameTimer > logic._StageInfo.PlayTime);
-		Assert.True(UIManager.GetEntity("img_stageSuccess").Active);
+		Assert.True(Shown("img_stageSuccess"));
 		Assert.Equal(1, PlayerPrefsCrypt.GetInt("stage_lastClear_level_0", 0));
 		Assert.Equal(1, PlayerPrefsCrypt.GetInt("stage_Clear_level_0_1", 0));
 		Assert.Equal(3, PlayerPrefsCrypt.GetInt("stage_Clear_level_0_0", 0));
@@ -269,7 +262,7 @@ public class BattleTests : Fresh
 		KillUntil(logic, () => logic.EnemyKillCount >= 3);
 		for (int i = 0; i < 1200 && logic.State != STATE.Result; i++) Type("wait 0.1");
 		Assert.Equal(BATTLE_STATE.Fail, logic.BattleState);
-		Assert.True(UIManager.GetEntity("img_stageSuccess").Active);
+		Assert.True(Shown("img_stageSuccess"));
 		Assert.Equal(1, PlayerPrefsCrypt.GetInt("challenge_play_0", 0));
 		Assert.Equal(logic.EnemyKillCount, PlayerPrefsCrypt.GetInt("challenge_kill_0", 0));
 		Assert.Equal(logic.Score, PlayerPrefsCrypt.GetInt("challenge_score_0", 0));

@@ -24,11 +24,21 @@ public abstract class Fresh
 	/// One typed line of the player.
 	protected static void Type(string line) { Program.Run(line.Split(' ')); }
 
+	/// The enemies in the scene that are in the given state.
+	protected static List<Enemy> Enemies(ENEMY_STATE state)
+	{
+		List<Enemy> enemies = new List<Enemy>();
+		foreach (GameObject root in Engine.RootObjects()) foreach (Enemy enemy in root.GetComponentsInChildren<Enemy>()) if (enemy.State == state) enemies.Add(enemy);
+		return enemies;
+	}
+
 	/// The screen point of pad button n (1 to 9).
 	protected static Vector2 PadButton(int index)
 	{
 		return new Vector2(120 + 200 * ((index - 1) % 3), 488 - 190 * ((index - 1) / 3));
 	}
+
+	protected static bool Shown(string entity) { return UIManager.GetEntity(entity).Active; }
 
 	protected static string PopupText() { return UIManager.GetEntity("popup_text").GetComponent<TextMesh>().text; }
 

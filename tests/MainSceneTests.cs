@@ -8,8 +8,6 @@ using Xunit;
 /// The main scene loaded as the player loads it, driven by taps and drags at screen points.
 public class MainSceneTests : Fresh
 {
-	private static bool Shown(string entity) { return UIManager.GetEntity(entity).Active; }
-
 	private static string TextOf(string entity) { return ((UIText)UIManager.GetEntity(entity))._Text; }
 
 	private static void StartMain()

@@ -46,14 +46,12 @@ public class SceneTests : Fresh
 	{
 		Scenes.Start("battle");
 		Type("wait 1");
-		Assert.True(UIManager.GetEntity("img_help_0").Active);
+		Assert.True(Shown("img_help_0"));
 		for (int i = 0; i < 5; i++) { Type("tap 320 300"); Type("wait 1"); }
 		BattleLogic logic = GameObject.Find("battle").GetComponent<BattleLogic>();
 		Type("wait 5");
 
-		Enemy target = null;
-		foreach (GameObject root in Engine.RootObjects()) foreach (Enemy enemy in root.GetComponentsInChildren<Enemy>()) if (enemy.State == ENEMY_STATE.Forward) target = enemy;
-		Assert.NotNull(target);
+		Enemy target = Enemies(ENEMY_STATE.Forward).Last();
 		byte[] pattern = ScreenText.PatternOf(target);
 		string drag = "drag";
 		foreach (byte b in pattern) drag += " " + PadButton(b).x + " " + PadButton(b).y;
@@ -62,10 +60,9 @@ public class SceneTests : Fresh
 		Type(drag);
 		Type("wait 0.5");
 		Assert.True(logic.EnemyKillCount > kills);
-		Assert.True(UIManager.GetEntity("button_skillActive").Active);
+		Assert.True(Shown("button_skillActive"));
 
-		List<Enemy> walking = new List<Enemy>();
-		foreach (GameObject root in Engine.RootObjects()) foreach (Enemy enemy in root.GetComponentsInChildren<Enemy>()) if (enemy.State == ENEMY_STATE.Forward) walking.Add(enemy);
+		List<Enemy> walking = Enemies(ENEMY_STATE.Forward);
 		Type("tap 320 620");
 		Assert.Equal(0, logic.NowStackCount);
 		Assert.All(walking, enemy => Assert.Equal(ENEMY_STATE.Backward, enemy.State));
@@ -79,7 +76,7 @@ public class SceneTests : Fresh
 		Type("wait 5");
 		Type("tap 603 1099");
 		Assert.Equal(STATE.Pause, logic.State);
-		Assert.True(UIManager.GetEntity("button_resume").Active);
+		Assert.True(Shown("button_resume"));
 		float timer = logic.GameTimer;
 		Type("wait 1");
 		Assert.Equal(timer, logic.GameTimer);
@@ -89,11 +86,11 @@ public class SceneTests : Fresh
 		Type("tap 485 53");
 		Assert.True(Audio.IsTurnUpMusic);
 		Type("tap 385 53");
-		Assert.True(UIManager.GetEntity("img_help_0").Active);
+		Assert.True(Shown("img_help_0"));
 		Type("tap 320 300");
-		Assert.False(UIManager.GetEntity("img_help_0").Active);
-		Assert.True(UIManager.GetEntity("img_help_1").Active);
-		for (int i = 0; i < 8 && UIManager.GetEntity("help_pin").Active; i++) Type("tap 320 300");
+		Assert.False(Shown("img_help_0"));
+		Assert.True(Shown("img_help_1"));
+		for (int i = 0; i < 8 && Shown("help_pin"); i++) Type("tap 320 300");
 
 		Type("tap 320 508");
 		Assert.Equal(STATE.Play, logic.State);
@@ -108,7 +105,7 @@ public class SceneTests : Fresh
 		Type("tap 320 348");
 		Assert.Equal(0, logic.GameTimer);
 		Assert.Equal(BATTLE_STATE.Intro, logic.BattleState);
-		Assert.True(UIManager.GetEntity("img_ready").Active);
+		Assert.True(Shown("img_ready"));
 
 		Type("wait 1");
 		Type("tap 320 300");
