@@ -9,7 +9,7 @@ public static class Program
 	{
 		Engine.LogPrinted = line => System.Console.WriteLine("log: " + line);
 		Scenes.Start();
-		System.Console.WriteLine("CastleOfDuck: wait S | tap X Y [X Y ...] | drag X1 Y1 X2 Y2 ... | show | pause | resume | quit");
+		System.Console.WriteLine("CastleOfDuck: wait S | tap X Y [X Y ...] | drag X1 Y1 X2 Y2 ... | show | press TEXT | pause | resume | quit");
 		string line;
 		while ((line = System.Console.ReadLine()) != null)
 		{
@@ -56,6 +56,10 @@ public static class Program
 			break;
 		case "show":
 			System.Console.Write(ScreenText.Describe());
+			break;
+		case "press":
+			GUI.Press(string.Join(" ", words, 1, words.Length - 1));
+			Engine.Frame();
 			break;
 		case "pause":
 			Engine.Pause(true);

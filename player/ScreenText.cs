@@ -42,7 +42,7 @@ public static class ScreenText
 		{
 			foreach (AudioSource source in audio.GetComponents<AudioSource>())
 			{
-				if (source.loop && source.clip) text.AppendFormat(Inv, "music {0} volume {1:0.00}\n", source.clip.name, source.volume);
+				if (source.loop && source.clip) text.AppendFormat(Inv, "music {0} volume {1:0.00}{2}\n", source.clip.name, source.volume, source.mute ? " muted" : "");
 			}
 		}
 

@@ -15,7 +15,7 @@ public class BattleTests : Fresh
 	/// Kills the walking enemies one by one with their own patterns until the condition holds.
 	private static void KillUntil(BattleLogic logic, System.Func<bool> condition)
 	{
-		for (int i = 0; i < 120 && !condition(); i++)
+		for (int i = 0; i < 240 && !condition(); i++)
 		{
 			foreach (Enemy enemy in Enemies(ENEMY_STATE.Forward)) if (!condition()) logic.AttackPattern(ScreenText.PatternOf(enemy));
 			Type("wait 0.5");
@@ -225,6 +225,86 @@ public class BattleTests : Fresh
 		Type("tap " + ScreenPoint(engineer.transform));
 		Assert.True(engineer.PatternSign.IsActive);
 		Assert.False(HasChild(engineer, "effect"));
+	}
+
+	/// A value of the enemy read every 0.1 s for the given seconds.
+	private static List<T> Sample<T>(float seconds, System.Func<T> value)
+	{
+		List<T> values = new List<T>();
+		for (int i = 0; i < seconds * 10; i++) { Type("wait 0.1"); values.Add(value()); }
+		return values;
+	}
+
+	private static bool Inked(Enemy enemy) { return enemy.PatternSign.transform.Find("front").gameObject.activeSelf; }
+
+	[Fact]
+	public void TheSpecialEnemiesChangeSplitFadeScaleBlotAndFly()
+	{
+		BattleLogic logic = StartBattle(4, CHARACTER_TYPE.Knight);
+		Enemy changer = WaitFor(ENEMY_TYPE.Changer);
+		byte[] first = ScreenText.PatternOf(changer);
+		Assert.True(logic.AttackPattern(first));
+		Assert.NotEqual(ENEMY_STATE.Die, changer.State);
+		Assert.NotEqual(first, ScreenText.PatternOf(changer));
+		Assert.True(logic.AttackPattern(ScreenText.PatternOf(changer)));
+		Assert.Equal(ENEMY_STATE.Die, changer.State);
+
+		logic = StartBattle(14, CHARACTER_TYPE.Knight, 2);
+		System.Func<int, List<Enemy>> divisions = most => Enemies(ENEMY_STATE.Forward).Where(enemy => enemy._Type == ENEMY_TYPE.RotateDivideChanger && enemy.DivideLevel <= most).ToList();
+		KillUntil(logic, () => divisions(2).Count > 0);
+		for (int level = 2; level > 0; level--)
+		{
+			Enemy parent = divisions(level)[0];
+			logic.AttackPattern(ScreenText.PatternOf(parent));
+			Type("wait 0.1");
+			Assert.Equal(2, divisions(level - 1).Count(child => child._Line == parent._Line));
+		}
+		Enemy last = divisions(0)[0];
+		int children = divisions(0).Count;
+		logic.AttackPattern(ScreenText.PatternOf(last));
+		Assert.Equal(ENEMY_STATE.Die, last.State);
+		Type("wait 0.1");
+		Assert.Equal(children - 1, divisions(0).Count);
+
+		StartBattle(4, CHARACTER_TYPE.Knight, 2);
+		Mesh point = WaitFor(ENEMY_TYPE.Stealth).PatternSign.transform.Find("point_0").GetComponent<MeshFilter>().sharedMesh;
+		List<float> alphas = Sample(10, () => point.colors[0].a);
+		Assert.Contains(0f, alphas);
+		Assert.Contains(1f, alphas.Skip(alphas.IndexOf(0f)));
+
+		StartBattle(4, CHARACTER_TYPE.Knight, 1);
+		Transform sign = WaitFor(ENEMY_TYPE.Scaler).PatternSign.transform;
+		List<float> scales = Sample(10, () => sign.localScale.x);
+		Assert.Contains(scales, scale => scale > 0f && scale < 1f);
+		Assert.Contains(0f, scales);
+		Assert.Contains(1f, scales.Skip(scales.IndexOf(0f)));
+
+		logic = StartBattle(8, CHARACTER_TYPE.Knight, 1);
+		Enemy ink = null, neighbour = null;
+		for (int i = 0; i < 600 && neighbour == null; i++)
+		{
+			Type("wait 0.1");
+			foreach (Enemy enemy in Enemies(ENEMY_STATE.Forward).Where(enemy => enemy._Type == ENEMY_TYPE.Ink))
+			{
+				ink = enemy;
+				neighbour = Enemies(ENEMY_STATE.Forward).FirstOrDefault(other => other != enemy && Vector3.Distance(other.transform.position, enemy.transform.position) <= 5f) ?? neighbour;
+			}
+		}
+		Assert.False(Inked(neighbour));
+		logic.AttackPattern(ScreenText.PatternOf(ink));
+		Assert.Equal(ENEMY_STATE.Die, ink.State);
+		Assert.True(Inked(neighbour));
+
+		logic = StartBattle(8, CHARACTER_TYPE.Knight, 2);
+		logic.AttackPattern(ScreenText.PatternOf(WaitFor(ENEMY_TYPE.Mine)));
+		Assert.True(Shown("img_ink"));
+		Type("wait 3.5");
+		Assert.False(Shown("img_ink"));
+
+		StartBattle(0, CHARACTER_TYPE.Knight, 2);
+		Enemy rocket = WaitFor(ENEMY_TYPE.Rocket);
+		List<ENEMY_STATE> states = Sample(15, () => rocket.State);
+		Assert.Equal(new[] { ENEMY_STATE.Launch, ENEMY_STATE.Fly, ENEMY_STATE.Forward }, states.Distinct().Take(3));
 	}
 
 	[Fact]

@@ -181,6 +181,7 @@ public class MainSceneTests : Fresh
 		int shows = Everyplay.ShowCount;
 		Type("tap 285 53");
 		Assert.Equal(shows + 1, Everyplay.ShowCount);
+		Assert.Contains("Everyplay: the Everyplay window opens", _log);
 
 		Everyplay.Supported = false;
 		try
@@ -220,6 +221,7 @@ public class MainSceneTests : Fresh
 		StartMain();
 		Assert.Equal(Color.white, ((UISprite)UIManager.GetEntity("button_shopChar_Knight"))._Colour);
 		Assert.Equal(Color.gray, ((UISprite)UIManager.GetEntity("button_shopChar_Wizard"))._Colour);
+		Assert.Equal(Color.gray, ((UISprite)UIManager.GetEntity("button_shopChar_6"))._Colour);
 	}
 
 	[Fact]

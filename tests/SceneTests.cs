@@ -81,6 +81,7 @@ public class SceneTests : Fresh
 		Type("wait 1");
 		Assert.Equal(timer, logic.GameTimer);
 
+		Assert.Contains("music bgm_battle volume 0.50 muted", ScreenText.Describe());
 		Type("tap 485 53");
 		Assert.False(Audio.IsTurnUpMusic);
 		Type("tap 485 53");
@@ -118,9 +119,9 @@ public class SceneTests : Fresh
 	}
 
 	[Fact]
-	public void EveryplayRecordsPausesWithTheGameStopsWithMetadataAtAResetAndPlaysTheLastRecording()
+	public void EveryplayRecordsPausesWithTheGameStopsWithMetadataAtAResetOrTheResultAndPlaysTheLastRecording()
 	{
-		StartBattle(0);
+		BattleLogic logic = StartBattle(0);
 		Type("wait 1");
 		Type("tap 37 1099");
 		Assert.True(Everyplay.IsRecording());
@@ -144,6 +145,15 @@ public class SceneTests : Fresh
 		Type("wait 1");
 		Type("tap 285 53");
 		Assert.Equal(plays + 1, Everyplay.PlayCount);
+		Assert.Contains("Everyplay: playing the last recording", _log);
+
+		Type("tap 320 508");
+		Type("tap 37 1099");
+		Assert.Null(Everyplay.Metadata);
+		for (int i = 0; i < 120 && logic.State != STATE.Result; i++) Type("wait 1");
+		Type("wait 1");
+		Assert.False(Everyplay.IsRecording());
+		Assert.Equal(new object[] { 1, 1, "Hard" }, new[] { "Theme", "Level", "Difficulty" }.Select(key => Everyplay.Metadata[key]));
 	}
 
 	[Fact]
@@ -159,12 +169,10 @@ public class SceneTests : Fresh
 		Assert.Equal(Color.yellow, GUI.ShownColours[GUI.Shown.IndexOf("low ink")]);
 		Assert.Equal(Color.white, GUI.ShownColours[GUI.Shown.IndexOf("hello")]);
 
-		GUI.Press("collapse");
-		Type("wait 0.1");
+		Type("press collapse");
 		Type("wait 0.1");
 		Assert.Equal(1, GUI.Shown.Count(line => line == "low ink"));
-		GUI.Press("log stack");
-		Type("wait 0.1");
+		Type("press log stack");
 		Type("wait 0.1");
 		Assert.Contains(GUI.Shown, line => line.Contains("TheConsoleCollectsLogs"));
 

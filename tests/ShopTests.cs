@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -18,8 +19,14 @@ public class ShopTests : Fresh
 	}
 
 	[Fact]
-	public void ARestoredProductIsOwnedAcrossALoadAndResetLocksAllButTheNovice()
+	public void ARestoredProductIsOwnedAtOnceAndAcrossALoadAndResetLocksAllButTheNovice()
 	{
+		Scenes.Start("main");
+		Type("wait 1");
+		System.Func<Color[]> themeColours = () => Engine.RootObjects().SelectMany(root => root.GetComponentsInChildren<UISprite>(true))
+			.Where(button => button.name == "button_shopTheme" || button.name.StartsWith("button_theme_")).Select(button => button._Colour).ToArray();
+		Assert.Contains(Color.gray, themeColours());
+
 		Assert.True(InAppController.Get().Init(true));
 		iOSPlug plug = iOSPlug.Get();
 		plug.ResultRestoreItemStart("");
@@ -27,6 +34,7 @@ public class ShopTests : Fresh
 		plug.ResultRestoreItemPiece("unknown.product");
 		plug.ResultRestoreItemEnd("");
 		Assert.Equal("Restored items : 1", PopupText());
+		Assert.All(themeColours(), colour => Assert.Equal(Color.white, colour));
 
 		PlayerPrefs.Reload();
 		ShopInfo.Load();

@@ -1,6 +1,8 @@
 // Stand-in for the Everyplay recording SDK: it keeps the recording state the game drives
-// (supported, recording, paused, metadata, a last recording to play, shown); no video is made.
+// (supported, recording, paused, metadata, a last recording to play, shown); no video is made:
+// opening its window or a replay logs a line.
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class Everyplay
 {
@@ -50,7 +52,16 @@ public static class Everyplay
 
 	public static void SetMetadata(Dictionary<string, object> metadata) { Metadata = new Dictionary<string, object>(metadata); }
 
-	public static void PlayLastRecording() { if (HasLastRecording) PlayCount++; }
+	public static void PlayLastRecording()
+	{
+		if (!HasLastRecording) return;
+		PlayCount++;
+		Debug.Log("Everyplay: playing the last recording");
+	}
 
-	public static void Show() { ShowCount++; }
+	public static void Show()
+	{
+		ShowCount++;
+		Debug.Log("Everyplay: the Everyplay window opens");
+	}
 }

@@ -72,6 +72,7 @@ public class InAppController
     public void ResultBuyItem(string productID)
     {
         ShopInfo.SetBuyItem(productID);
+        RefreshShop();
         Popup.ClosePopup();
         Popup.SetOkPopup(350, "Thank you for your purchase.");
     }
@@ -92,6 +93,7 @@ public class InAppController
                 restored++;
             }
         }
+        RefreshShop();
 
         Popup.ClosePopup();
         if (isSuccess)
@@ -101,6 +103,15 @@ public class InAppController
         else
         {
             Popup.SetOkPopup(350, "The restore failed.");
+        }
+    }
+
+    // 메인 씬이 열려 있으면 상점과 선택 버튼의 잠금을 바로 다시 칠한다
+    private void RefreshShop()
+    {
+        if (MainScene.Logic)
+        {
+            MainScene.Logic.SendMessage("CheckShopLock");
         }
     }
 }

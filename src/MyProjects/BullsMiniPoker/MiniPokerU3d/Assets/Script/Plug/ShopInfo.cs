@@ -53,7 +53,7 @@ public static class ShopInfo
     public static bool IsBuyItem(CHARACTER_TYPE type)
     {
         ItemInfo item = GetItem(type);
-        return item == null || item.IsBuy;
+        return item == null ? type == CHARACTER_TYPE.Novice : item.IsBuy;
     }
 
     public static bool IsBuyItem(THEME_PACK pack)
