@@ -227,7 +227,7 @@ public class BattleTests : Fresh
 		Assert.False(HasChild(engineer, "effect"));
 	}
 
-	/// A value of the enemy read every 0.1 s for the given seconds.
+	/// A value read every 0.1 s for the given seconds.
 	private static List<T> Sample<T>(float seconds, System.Func<T> value)
 	{
 		List<T> values = new List<T>();
@@ -287,7 +287,8 @@ public class BattleTests : Fresh
 			foreach (Enemy enemy in Enemies(ENEMY_STATE.Forward).Where(enemy => enemy._Type == ENEMY_TYPE.Ink))
 			{
 				ink = enemy;
-				neighbour = Enemies(ENEMY_STATE.Forward).FirstOrDefault(other => other != enemy && Vector3.Distance(other.transform.position, enemy.transform.position) <= 5f) ?? neighbour;
+				neighbour = Enemies(ENEMY_STATE.Forward).FirstOrDefault(other => other != enemy && Vector3.Distance(other.transform.position, enemy.transform.position) <= 5f);
+				if (neighbour != null) break;
 			}
 		}
 		Assert.False(Inked(neighbour));
