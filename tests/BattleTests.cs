@@ -139,6 +139,26 @@ public class BattleTests : Fresh
 	}
 
 	[Fact]
+	public void AStunOrFreezeEndsTheOtherKindBeforeIt()
+	{
+		StartBattle(3);
+		Type("wait 6");
+		Enemy lead = Enemies(ENEMY_STATE.Forward).First(enemy => enemy.FrontEnemy == null);
+
+		lead.SetCC(CC_TYPE.Stun, 2f, 0);
+		lead.SetCC(CC_TYPE.Freeze, 1f, 0.6f);
+		Type("wait 1.5");
+		Assert.Equal(ENEMY_STATE.Forward, lead.State);
+
+		lead.SetCC(CC_TYPE.Freeze, 3f, 0.6f);
+		lead.SetCC(CC_TYPE.Stun, 0.5f, 0);
+		Type("wait 1");
+		float before = lead.MovementProgress;
+		Type("wait 1");
+		Assert.Equal(lead._ForwardingSpeed, lead.MovementProgress - before, 3);
+	}
+
+	[Fact]
 	public void ItemsDropEverySixToEightKillsAndEachRoundOfThreeHoldsOneBomb()
 	{
 		ItemSpawn.Init(CHARACTER_TYPE.Novice);

@@ -207,5 +207,33 @@ public class UITests : Fresh
 		Assert.Equal(1, copy.UIAnimationCount);
 		Assert.Equal(2, copy.GetAnimation("roll").Angles.FrameCount);
 		Assert.NotSame(roll, copy.GetAnimation("roll"));
+
+		// a plain pin copies too; a destroyed copy leaves the manager's list
+		UIPin pin = (UIPin)button.ParentEntity;
+		pin._Position = new Vector3(5, 6, 0);
+		Assert.Equal(pin._Position, UIManager.CopyEntity<UIPin>(pin, "pin_copy")._Position);
+		Object.DestroyImmediate(copy.gameObject);
+		Assert.True(ReferenceEquals(null, UIManager.GetEntity("copy")));
+
+		// the calls over every entity pass the pins by
+		UIManager.SetAllEntityScreenBaseSize(true);
+		UIManager.SetAllEntityButtonDown(true);
+		Assert.True(button._IsScreenBaseSize);
+		Assert.True(button._IsBePressed);
+	}
+
+	[Fact]
+	public void EachPadButtonLinkedIsReported()
+	{
+		SpellCaster.Initialise();
+		Engine.Run(0.1f);
+		SpellCaster.Reset();
+		Touch(() => Input.FingerDown(0, PadButton(1)));
+		Assert.True(SpellCaster.Control());
+		Touch(() => Input.FingerMove(0, PadButton(2)));
+		Assert.True(SpellCaster.Control());
+		Touch(() => Input.FingerMove(0, PadButton(2)));
+		Assert.False(SpellCaster.Control());
+		Assert.Equal(new byte[] { 1, 2 }, SpellCaster.GetPattern());
 	}
 }

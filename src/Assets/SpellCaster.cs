@@ -221,7 +221,7 @@ public class SpellCaster : MonoBehaviour
 			{
 				_patternSize++;
 				Audio.PlayEffect(AUDIO_EFFECT.SpellLink);
-				break;
+				return true;
 			}
 
 			_buttons[middleButtonIdx - 1]._Colour = Const.TOUCHED_PATTERN_BUTTON_COLOUR;

@@ -232,6 +232,7 @@ public class Enemy : MonoBehaviour, IComparable<Enemy>
     public void SetCC(CC_TYPE type, float duration, float dmg)
     {
         if (_state == ENEMY_STATE.Die) { return; }
+        if (_ccInfo.CCType != CC_TYPE.None && _ccInfo.CCType != type) { ResetCC(); }
 
         switch (type)
         {

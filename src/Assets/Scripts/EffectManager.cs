@@ -190,7 +190,7 @@ public class EffectManager : MonoBehaviour
 	/// Loading emitter and emit effect that you wanted.
 	/// </summary>
 	/// <param name="emitterName">Emitter name, It searchs file list at resources/effects</param>
-	/// <param name="position">Emit position(World space)</param>
+	/// <param name="position">Emit position(World space, or local to the parent when there is one)</param>
 	/// <param name="forward">Emit forward direction</param>
 	/// <param name="parent">Emitter parent object. It can be NULL</param>
 	/// <returns>Instantiated emitter object(GameObject class)</returns>
@@ -208,7 +208,7 @@ public class EffectManager : MonoBehaviour
 	/// Loading emitter and emit effect that you wanted. However forward direction is Vector3.forward.
 	/// </summary>
 	/// <param name="emitterName">Emitter name, It searchs file list at resources/effects</param>
-	/// <param name="position">Emit position(World space)</param>
+	/// <param name="position">Emit position(World space, or local to the parent when there is one)</param>
 	/// <param name="parent">Emitter parent object. It can be NULL</param>
 	/// <returns>Instantiated emitter object(GameObject class)</returns>
 	public static GameObject PlayEmitter(string emitterName, Vector3 position, Transform parent = null)

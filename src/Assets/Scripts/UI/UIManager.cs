@@ -126,6 +126,7 @@ public class UIManager : MonoBehaviour
 
 			default:
 			{
+				if( original.Type == UI_TYPE.Pin || entity.Type == UI_TYPE.Pin ) break;
 				if( entity.Type == UI_TYPE.Text || entity.Type == UI_TYPE.StyledText ) break;
 	
 				UIBoard originalBoard = original as UIBoard;
@@ -195,7 +196,7 @@ public class UIManager : MonoBehaviour
 			CopyUIAnimation( entity, animation, animation.Name );
 		}
 	
-		_childEntities.Add( entity );
+		if( !_childEntities.Contains( entity ) ) _childEntities.Add( entity );
 		
 
 		return entity;
@@ -209,7 +210,7 @@ public class UIManager : MonoBehaviour
 		if( isCopyPivot ) entity._Pivot = parent._Pivot;
 		entity.SetParent( parent );
 
-		_childEntities.Add(entity);
+		if( !_childEntities.Contains( entity ) ) _childEntities.Add( entity );
 
 		return entity;
 	}
@@ -419,7 +420,7 @@ public class UIManager : MonoBehaviour
 		{
 			entity = _childEntities[i] as UIBoard;
 
-			if( entity.Type == UI_TYPE.Text || entity.Type == UI_TYPE.StyledText ) continue;
+			if( entity == null || entity.Type == UI_TYPE.Text || entity.Type == UI_TYPE.StyledText ) continue;
 
 			entity._IsScreenBaseSize = isOn;
 		}
@@ -435,7 +436,7 @@ public class UIManager : MonoBehaviour
 		{
 			entity = _childEntities[i] as UIBoard;
 
-			if( entity.Type == UI_TYPE.Text || entity.Type == UI_TYPE.StyledText ) continue;
+			if( entity == null || entity.Type == UI_TYPE.Text || entity.Type == UI_TYPE.StyledText ) continue;
 
 			entity._IsBePressed = isOn;
 		}
