@@ -196,9 +196,6 @@ public class UIManager : MonoBehaviour
 			CopyUIAnimation( entity, animation, animation.Name );
 		}
 	
-		if( !_childEntities.Contains( entity ) ) _childEntities.Add( entity );
-		
-
 		return entity;
 	}
 	
@@ -209,8 +206,6 @@ public class UIManager : MonoBehaviour
 		T entity = CopyEntity<T>(original, name);
 		if( isCopyPivot ) entity._Pivot = parent._Pivot;
 		entity.SetParent( parent );
-
-		if( !_childEntities.Contains( entity ) ) _childEntities.Add( entity );
 
 		return entity;
 	}
