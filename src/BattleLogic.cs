@@ -168,12 +168,12 @@ public class BattleLogic : MonoBehaviour
 		
 		for (int i = 0; i < _enemyList.Count; i++)
 		{
-			Enemy enemt = _enemyList[i];
+			Enemy enemy = _enemyList[i];
 			
-			if (enemt == null)
+			if (enemy == null)
 				continue;
 			
-			enemt.SetPause(isPause);
+			enemy.SetPause(isPause);
 		}
 		
 		for (int i = 0; i < _line.Length; i++)
@@ -408,16 +408,16 @@ public class BattleLogic : MonoBehaviour
 			}
 		}
 		
-		List<Enemy> _tempEnemyList = null;
+		List<Enemy> tempEnemyList = null;
 		if (_StageInfo.No == 16)
-			_tempEnemyList = EnemySpwan.GetEnemyRandom(_StageInfo.Theme, GameTimer, isParty);
+			tempEnemyList = EnemySpwan.GetEnemyRandom(_StageInfo.Theme, GameTimer, isParty);
 		else
-			_tempEnemyList = EnemySpwan.GetEnemy(GameTimer);
+			tempEnemyList = EnemySpwan.GetEnemy(GameTimer);
 		
-		if (_tempEnemyList == null)
+		if (tempEnemyList == null)
 			return;
 			
-		_spawnList.AddRange(_tempEnemyList);
+		_spawnList.AddRange(tempEnemyList);
 	}
 	
 	private void SetPartyTime(bool isStart)
@@ -935,12 +935,12 @@ public class BattleLogic : MonoBehaviour
 		
 		GameTimer += Time.deltaTime;
 		
-		List<Enemy> _tempEnemyList = EnemySpwan.GetEnemyRandom(_StageInfo.Theme, GameTimer, false);
+		List<Enemy> tempEnemyList = EnemySpwan.GetEnemyRandom(_StageInfo.Theme, GameTimer, false);
 		
-		if (_tempEnemyList == null)
+		if (tempEnemyList == null)
 			return;
 		
-		_spawnList.AddRange(_tempEnemyList);
+		_spawnList.AddRange(tempEnemyList);
 	}
 	
 	/// <summary>

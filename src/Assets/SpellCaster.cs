@@ -181,38 +181,38 @@ public class SpellCaster : MonoBehaviour
 			lineImage.SetActive(true);
 
 			// find middle button if there is a middle button between each other
-			byte bigIdx = 0;
 			byte smallIdx = 0;
+			byte bigIdx = 0;
 			byte thatButtonIdx = _touchedButtonIndices[lastButtonIdx];
 			if(thatButtonIdx > thisButtonIdx)
 			{
-				bigIdx = thisButtonIdx;
-				smallIdx = thatButtonIdx;
+				smallIdx = thisButtonIdx;
+				bigIdx = thatButtonIdx;
 			}
 			else
 			{
-				bigIdx = thatButtonIdx;
-				smallIdx = thisButtonIdx;
+				smallIdx = thatButtonIdx;
+				bigIdx = thisButtonIdx;
 			}
 
 			int middleButtonIdx = 0;
-			byte diff = (byte)(smallIdx - bigIdx);
+			byte diff = (byte)(bigIdx - smallIdx);
 
 			if(diff == 2)
 			{
-				if(smallIdx == 3 || smallIdx == 6 || smallIdx == 9)
+				if(bigIdx == 3 || bigIdx == 6 || bigIdx == 9)
 				{
-					middleButtonIdx = smallIdx - 1;
+					middleButtonIdx = bigIdx - 1;
 				}
 			}
 			else if(diff == 6)
 			{
-				if(smallIdx == 7 || smallIdx == 8 || smallIdx == 9)
+				if(bigIdx == 7 || bigIdx == 8 || bigIdx == 9)
 				{
-					middleButtonIdx = smallIdx - 3;
+					middleButtonIdx = bigIdx - 3;
 				}
 			}
-			else if((bigIdx == 1 && smallIdx == 9) || (bigIdx == 3 && smallIdx == 7))
+			else if((smallIdx == 1 && bigIdx == 9) || (smallIdx == 3 && bigIdx == 7))
 			{
 				middleButtonIdx = 5;
 			}
@@ -239,7 +239,7 @@ public class SpellCaster : MonoBehaviour
 
 	private void Create()
 	{
-		_casterSize = 9;
+		_casterSize = CASTER_ROW * CASTER_COLUMN;
 
 		_buttons = new UIRoundImage[_casterSize];
 		_lineImages = new UIImage[_casterSize - 1];
@@ -251,13 +251,13 @@ public class SpellCaster : MonoBehaviour
 		_casterPin._IsScreenBasePosition = true;
 		_casterPin._IsInheritPivot = false;
 
-		UIImage caseterBack = UIManager.CreateEntity<UIImage>(_casterPin, "caster_back");
-		caseterBack._Position = new Vector3(0f, 0f, 0.5f);
-		caseterBack._Size = new Vector2(640f, 1136f * (1f - UIConst.MAIN_CAMERA_VIEWPORT_RECT.height));
-		caseterBack._Colour = new Color(0.5195312f, 0.4726562f, 0.3945312f);
-		caseterBack._IsAutoUpdate = false;
-		caseterBack._IsScreenBaseSize = true;
-		caseterBack._Texture = "back_board";
+		UIImage casterBack = UIManager.CreateEntity<UIImage>(_casterPin, "caster_back");
+		casterBack._Position = new Vector3(0f, 0f, 0.5f);
+		casterBack._Size = new Vector2(UIConst.BASE_SCREEN_WIDTH, UIConst.BASE_SCREEN_HEIGHT * (1f - UIConst.MAIN_CAMERA_VIEWPORT_RECT.height));
+		casterBack._Colour = new Color(0.5195312f, 0.4726562f, 0.3945312f);
+		casterBack._IsAutoUpdate = false;
+		casterBack._IsScreenBaseSize = true;
+		casterBack._Texture = "back_board";
 
 		_buttonPin = UIManager.CreateEntity<UIPin>(_casterPin, "button_pin");
 		_buttonPin._IsInheritPivot = false;

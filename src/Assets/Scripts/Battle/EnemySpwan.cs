@@ -366,65 +366,62 @@ public class EnemySpwan
         {
             for (int j = 0; j < _enemyInfo[i].Length; j++)
             {
-                float ss = 0;
+                float patternScore = 0;
                 switch (_enemyInfo[i][j].PatternLev)
                 {
                     case 0:
-                        ss = 0.5f;
+                        patternScore = 0.5f;
                         break;
                     case 1:
-                        ss = 1f;
+                        patternScore = 1f;
                         break;
                     case 2:
-                        ss = 1.5f;
+                        patternScore = 1.5f;
                         break;
                     case 3:
-                        ss = 3f;
+                        patternScore = 3f;
                         break;
                     case 4:
-                        ss = 3.5f;
+                        patternScore = 3.5f;
                         break;
                     case 5:
-                        ss = 4f;
+                        patternScore = 4f;
                         break;
                     case 6:
-                        ss = 5f;
+                        patternScore = 5f;
                         break;
                     case 7:
-                        ss = 5.5f;
+                        patternScore = 5.5f;
                         break;
                     default:
-                        ss = 5f;
+                        patternScore = 5f;
                         Debug.Log("Pattern Init Err : " + _enemyInfo[i][j].PatternLev);
                         break;
                 }
-                float hhh = _enemyInfo[i][j].Hp / 10f;
+                float hpScore = _enemyInfo[i][j].Hp / 10f;
 
                 switch (_enemyInfo[i][j].EnemyType)
                 {
                     case ENEMY_TYPE.Changer:
                     case ENEMY_TYPE.Engineer:
-                        hhh *= 1.2f;
+                        hpScore *= 1.2f;
                         break;
                     case ENEMY_TYPE.Scaler:
                     case ENEMY_TYPE.Rocket:
-                        hhh *= 1.1f;
+                        hpScore *= 1.1f;
                         break;
                     case ENEMY_TYPE.Mine:
-                        hhh *= 0.8f;
+                        hpScore *= 0.8f;
                         break;
                     case ENEMY_TYPE.Ink:
-                        hhh *= 0.8f;
+                        hpScore *= 0.8f;
                         break;
                     case ENEMY_TYPE.Parachute:
-                        hhh *= 0.7f;
+                        hpScore *= 0.7f;
                         break;
                 }
 
-                float test = ss + hhh;
-
-
-                _enemyInfo[i][j].Score = test;
+                _enemyInfo[i][j].Score = patternScore + hpScore;
             }
         }
     }
@@ -467,8 +464,8 @@ public class EnemySpwan
             timeline[i] = (int)(stageInfo.WaveGenTime[i] / stageInfo.GenTime) - 1;
         }
 
-        // 전체 int_return_value와 같은 List 만들기
-        List<List<ENEMY_INFO>> spaw = new List<List<ENEMY_INFO>>();
+        // 전체 len과 같은 List 만들기
+        List<List<ENEMY_INFO>> spawns = new List<List<ENEMY_INFO>>();
         for (int i = 0; i < len; i++)
         {
             List<ENEMY_INFO> enemylist = new List<ENEMY_INFO>();
@@ -477,21 +474,21 @@ public class EnemySpwan
 
             if (i % 2 > 0)
             {
-                int rndex = Random.Range(0, _enemyInfo[stageInfo.SpecialPoolNo].Length);
-                ENEMY_INFO einfo = _enemyInfo[stageInfo.SpecialPoolNo][rndex];
+                int randomIndex = Random.Range(0, _enemyInfo[stageInfo.SpecialPoolNo].Length);
+                ENEMY_INFO einfo = _enemyInfo[stageInfo.SpecialPoolNo][randomIndex];
                 enemylist.Add(einfo);
                 enemyScore -= einfo.Score;
             }
 
             while (enemyScore > 0)
             {
-                int rndex = Random.Range(0, _enemyInfo[stageInfo.BasicPoolNo].Length);
-                ENEMY_INFO einfo = _enemyInfo[stageInfo.BasicPoolNo][rndex];
+                int randomIndex = Random.Range(0, _enemyInfo[stageInfo.BasicPoolNo].Length);
+                ENEMY_INFO einfo = _enemyInfo[stageInfo.BasicPoolNo][randomIndex];
                 enemylist.Add(einfo);
                 enemyScore -= einfo.Score;
             }
 
-            spaw.Add(enemylist);
+            spawns.Add(enemylist);
         }
 
         for (int i = 0; i < timeline.Length; i++)
@@ -502,23 +499,23 @@ public class EnemySpwan
                 if (count < 3 && difficulty == LEVEL_DIFFICULTY.Hard)
                     count++;
                 int thisWaveMaxBasic = Mathf.RoundToInt(count * 0.3f);
-                int basicpoolnum = 0;
+                int poolNo = 0;
 
                 for (int o = 0; o < count; o++)
                 {
 
                     if (o < thisWaveMaxBasic)
                     {
-                        basicpoolnum = stageInfo.BasicPoolNo;
+                        poolNo = stageInfo.BasicPoolNo;
                     }
                     else
                     {
-                        basicpoolnum = stageInfo.SpecialPoolNo;
+                        poolNo = stageInfo.SpecialPoolNo;
                     }
 
-                    int rndex = Random.Range(0, _enemyInfo[basicpoolnum].Length);
-                    ENEMY_INFO einfo = _enemyInfo[basicpoolnum][rndex];
-                    spaw[timeline[i] + o].Add(einfo);
+                    int randomIndex = Random.Range(0, _enemyInfo[poolNo].Length);
+                    ENEMY_INFO einfo = _enemyInfo[poolNo][randomIndex];
+                    spawns[timeline[i] + o].Add(einfo);
                 }
             }
         }
@@ -526,16 +523,16 @@ public class EnemySpwan
         if (stageInfo.BossPoolNo > -1)
         {
             ENEMY_INFO boss = _bossInfo[stageInfo.BossPoolNo];
-            spaw[len - 1].Add(boss);
+            spawns[len - 1].Add(boss);
 
             if (difficulty == LEVEL_DIFFICULTY.Hard)
             {
-                spaw[len - 1].Add(boss);
+                spawns[len - 1].Add(boss);
             }
         }
         for (int i = 0; i < len; i++)
         {
-            _spawnList.Enqueue(spaw[i]);
+            _spawnList.Enqueue(spawns[i]);
         }
     }
 
@@ -789,8 +786,8 @@ public class EnemySpwan
         List<Enemy> enemyList = new List<Enemy>();
         if(++_spCountAI > 1)
         {
-            int rndex = Random.Range(0, _enemyInfo[specialPoolNo].Length);
-            ENEMY_INFO einfo = _enemyInfo[specialPoolNo][rndex];
+            int randomIndex = Random.Range(0, _enemyInfo[specialPoolNo].Length);
+            ENEMY_INFO einfo = _enemyInfo[specialPoolNo][randomIndex];
             Enemy e = EnemyPool.Pop();
             e.Setup(einfo);
             enemyList.Add(e);
@@ -800,8 +797,8 @@ public class EnemySpwan
 
         while (enemycount > 0)
         {
-            int rndex = Random.Range(0, _enemyInfo[basicPoolNo].Length);
-            ENEMY_INFO einfo = _enemyInfo[basicPoolNo][rndex];
+            int randomIndex = Random.Range(0, _enemyInfo[basicPoolNo].Length);
+            ENEMY_INFO einfo = _enemyInfo[basicPoolNo][randomIndex];
             Enemy e = EnemyPool.Pop();
             e.Setup(einfo);
             enemyList.Add(e);
@@ -824,22 +821,22 @@ public class EnemySpwan
         {
             int thisWaveMaxBasic = 5;
             int thisWaveBasicCount = Mathf.RoundToInt(thisWaveMaxBasic / 3f);
-            int basicpoolnum = 0;
+            int poolNo = 0;
 
             for(int o=0; o<thisWaveMaxBasic; o++)
             {
 
                 if (o < thisWaveBasicCount)
                 {
-                    basicpoolnum = basicPoolNo;
+                    poolNo = basicPoolNo;
                 }
                 else
                 {
-                    basicpoolnum = specialPoolNo;
+                    poolNo = specialPoolNo;
                 }
 
-                int rndex = Random.Range(0, _enemyInfo[basicpoolnum].Length);
-                ENEMY_INFO einfo = _enemyInfo[basicpoolnum][rndex];
+                int randomIndex = Random.Range(0, _enemyInfo[poolNo].Length);
+                ENEMY_INFO einfo = _enemyInfo[poolNo][randomIndex];
                 Enemy e = EnemyPool.Pop();
                 e.Setup(einfo);
                 enemyList.Add(e);

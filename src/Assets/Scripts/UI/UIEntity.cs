@@ -113,8 +113,7 @@ public abstract class UIEntity : MonoBehaviour
 
     public UIAnimation GetAnimation(string name)
     {
-        UIAnimation ret = _uiAnimations.Find((UIAnimation uiAnimation) => { return uiAnimation.Name == name; });
-        return ret;
+        return _uiAnimations.Find((UIAnimation uiAnimation) => { return uiAnimation.Name == name; });
     }
 
     public UIAnimation GetAnimation(int index)

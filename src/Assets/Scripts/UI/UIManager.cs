@@ -458,15 +458,15 @@ public class UIManager : MonoBehaviour
 		UIVariable._UnitPerScreen = height * 0.5f;
 		UIVariable._ScreenPerUnit = 1f / UIVariable._UnitPerScreen;
 
-		UIVariable._AspectRatioRelativeScale = (width / height) / (640f/1136f);	// Standard Ratio
-		UIVariable._ScreenWidthRelativeScale = width / 640f;		// Standard Screen Size;
-		UIVariable._ScreenHeightRelativeScale = height / 1136f;		// Standard Screen Size;
+		UIVariable._AspectRatioRelativeScale = (width / height) / UIConst.BASE_ASPECT_RATIO;	// Standard Ratio
+		UIVariable._ScreenWidthRelativeScale = width / UIConst.BASE_SCREEN_WIDTH;		// Standard Screen Size;
+		UIVariable._ScreenHeightRelativeScale = height / UIConst.BASE_SCREEN_HEIGHT;		// Standard Screen Size;
 
 		if( UIVariable._AspectRatioRelativeScale > 1f ) UIVariable._AspectRatioRelativeScale = 1f;
 		UIVariable._RelativeScale = UIVariable._AspectRatioRelativeScale * UIVariable._ScreenHeightRelativeScale;
 
-		UIVariable._BattleViewHeight = 1136f * UIConst.MAIN_CAMERA_VIEWPORT_RECT.height;
-		UIVariable._InputViewHeight = 1136f * UIConst.MAIN_CAMERA_VIEWPORT_RECT.y;
+		UIVariable._BattleViewHeight = UIConst.BASE_SCREEN_HEIGHT * UIConst.MAIN_CAMERA_VIEWPORT_RECT.height;
+		UIVariable._InputViewHeight = UIConst.BASE_SCREEN_HEIGHT * UIConst.MAIN_CAMERA_VIEWPORT_RECT.y;
 		UIVariable._BattleViewHalf = UIVariable._BattleViewHeight * 0.5f;
 		UIVariable._InputViewHalf = UIVariable._InputViewHeight * 0.5f;
 

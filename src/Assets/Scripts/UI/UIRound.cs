@@ -91,7 +91,7 @@ public class UIRound : UIBoard
 		if( _scaledSize.x < 0 ) _scaledSize.x = 0;
 		if( _scaledSize.y < 0 ) _scaledSize.y = 0;
 
-		_bePressedScale = 1 - (640f / _lastSize.x) * 0.02f;
+		_bePressedScale = 1 - (UIConst.BASE_SCREEN_WIDTH / _lastSize.x) * UIConst.DOWNED_BUTTON_SIZE_RATIO;
 
 		UpdateVertex( _cachedMesh, _scaledSize );
 

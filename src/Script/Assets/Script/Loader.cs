@@ -128,8 +128,7 @@ using System;
                 return null;
             }
 
-            GameObject gameObject = UnityEngine.Object.Instantiate(prefabObject) as GameObject;
-            return gameObject;
+            return UnityEngine.Object.Instantiate(prefabObject) as GameObject;
         }
 
         // クリアする
