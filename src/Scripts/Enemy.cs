@@ -292,15 +292,15 @@ public class Enemy : MonoBehaviour, IComparable<Enemy>
 
     public void SetStackText()
     {
-        UIText uiTextAsset = StackTextPool.Pop();
-        if (uiTextAsset == null) { return; }
+        UIText stackText = StackTextPool.Pop();
+        if (stackText == null) { return; }
 
         Vector3 position = _position + Vector3.up;
-        uiTextAsset._Text = "+" + Score;
-        uiTextAsset.WorldToUIPosition(position);
-        uiTextAsset.SetActive(true);
-        uiTextAsset.CurrentUIAnimation.Play(UI_PLAYBACK_TYPE.Play, 0.0f);
-        StackTextPool.Push(uiTextAsset);
+        stackText._Text = "+" + Score;
+        stackText.WorldToUIPosition(position);
+        stackText.SetActive(true);
+        stackText.CurrentUIAnimation.Play(UI_PLAYBACK_TYPE.Play, 0.0f);
+        StackTextPool.Push(stackText);
     }
 
     public void Hit(CHARACTER_TYPE charType, int dmg, bool isSkill = false)

@@ -459,12 +459,12 @@ public class BattleScene : MonoBehaviour
         _inkImage._IsScreenBaseSize = true;
         _inkImage.SetActive(false);
         
-        UIAnimation inkAnimaition = UIManager.CreateUIAnimation(_inkImage, "ani_ink");
-        inkAnimaition.Scale.AddFrame(0.0f);
-        inkAnimaition.Scale.AddFrame(0.1f, 1, 1);
-        inkAnimaition.Alpha.AddFrame(0.1f, 1);
-        inkAnimaition.Alpha.AddFrame(3.0f, 0);
-        inkAnimaition._WhenDoneType = UI_WHENDONE_TYPE.DeactiveEntity;
+        UIAnimation inkAnimation = UIManager.CreateUIAnimation(_inkImage, "ani_ink");
+        inkAnimation.Scale.AddFrame(0.0f);
+        inkAnimation.Scale.AddFrame(0.1f, 1, 1);
+        inkAnimation.Alpha.AddFrame(0.1f, 1);
+        inkAnimation.Alpha.AddFrame(3.0f, 0);
+        inkAnimation._WhenDoneType = UI_WHENDONE_TYPE.DeactiveEntity;
 
 // Pause.
         _pauseButton = UIManager.CreateEntity<UISprite>(rightPin, "button_pause");

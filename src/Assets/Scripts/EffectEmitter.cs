@@ -172,20 +172,20 @@ public class EffectEmitter : MonoBehaviour
 		
 		if (_IsUseSelfDirection)
 		{
-			Vector3 tempTempVelocityVector		= _resultState._Velocity;
-			Vector3 tempTempAccelerationVector	= _resultState._Acceleration;
+			Vector3 tempVelocityVector		= _resultState._Velocity;
+			Vector3 tempAccelerationVector	= _resultState._Acceleration;
 
 			Vector3 tempRightVector				= _cachedTransform.right;
 			Vector3 tempUpVector				= _cachedTransform.up;
 			Vector3 tempForwardVector			= _cachedTransform.forward;
 
-			_resultState._Velocity			= tempTempVelocityVector.x * tempRightVector 
-											+ tempTempVelocityVector.y * tempUpVector 
-											+ tempTempVelocityVector.z * tempForwardVector; 
+			_resultState._Velocity			= tempVelocityVector.x * tempRightVector 
+											+ tempVelocityVector.y * tempUpVector 
+											+ tempVelocityVector.z * tempForwardVector; 
 
-			_resultState._Acceleration		= tempTempAccelerationVector.x * tempRightVector 
-											+ tempTempAccelerationVector.y * tempUpVector 
-											+ tempTempAccelerationVector.z * tempForwardVector; 
+			_resultState._Acceleration		= tempAccelerationVector.x * tempRightVector 
+											+ tempAccelerationVector.y * tempUpVector 
+											+ tempAccelerationVector.z * tempForwardVector; 
 		}
 
 		EffectManager.PlayEffect(_resultState);

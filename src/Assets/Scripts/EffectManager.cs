@@ -178,10 +178,10 @@ public class EffectManager : MonoBehaviour
 
 		if (Camera.main) return;
 
-		GameObject tempMainCameraObejct				= new GameObject("main_camera");
+		GameObject tempMainCameraObject				= new GameObject("main_camera");
 
-		tempMainCameraObejct.AddComponent<Camera>();
-		tempMainCameraObejct.tag					= "MainCamera";
+		tempMainCameraObject.AddComponent<Camera>();
+		tempMainCameraObject.tag					= "MainCamera";
 	}
 	#endregion
 

@@ -210,16 +210,16 @@ public class UIImage : UIBoard
     virtual protected bool UpdateMeshVertex()
     {
         Vector3 halfSize = _scaledSize * UIVariable._ScreenPerUnit * 0.5f;
-        Vector3[] vector3 = _cachedMesh.vertices;
+        Vector3[] vertices = _cachedMesh.vertices;
 
         Vector3 offset = GetOddAdjustedOffset();
 
-        vector3[0] = new Vector3(-halfSize.x, halfSize.y) + offset;
-        vector3[1] = new Vector3(halfSize.x, halfSize.y) + offset;
-        vector3[2] = new Vector3(-halfSize.x, -halfSize.y) + offset;
-        vector3[3] = new Vector3(halfSize.x, -halfSize.y) + offset;
+        vertices[0] = new Vector3(-halfSize.x, halfSize.y) + offset;
+        vertices[1] = new Vector3(halfSize.x, halfSize.y) + offset;
+        vertices[2] = new Vector3(-halfSize.x, -halfSize.y) + offset;
+        vertices[3] = new Vector3(halfSize.x, -halfSize.y) + offset;
 
-        _cachedMesh.vertices = vector3;
+        _cachedMesh.vertices = vertices;
         _cachedMesh.RecalculateBounds();
 
         return true;
