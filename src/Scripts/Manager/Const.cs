@@ -23,7 +23,7 @@ public static class Const
 	public static Color PATTERN_LINE_COLOUR { get { return new Color(1.0f, 0.9f, 0.5f); } }
 
 	/// 팝업 위치 (화면 가운데)
-	public static Vector3 POPUP_POSITON { get { return Vector3.zero; } }
+	public static Vector3 POPUP_POSITION { get { return Vector3.zero; } }
 
 	/// 낙하산 모델 경로
 	public const string PARACHUTE_MODEL_PATH = "model/parachute";

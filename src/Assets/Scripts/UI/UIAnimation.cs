@@ -140,7 +140,7 @@ public class UIAnimation
 
 		if (Mathf.Approximately(0.0f, _elapsedTime))
 		{
-			ResetElapedTime();
+			ResetElapsedTime();
 		}
 
 		// 객체를 활성화한다.
@@ -340,7 +340,7 @@ public class UIAnimation
 	}
 
 	/// @brief 경과 시간을 초기화한다.
-	private void ResetElapedTime()
+	private void ResetElapsedTime()
 	{
 		if (_playbackType == UI_PLAYBACK_TYPE.Rewind)
 		{

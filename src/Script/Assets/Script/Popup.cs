@@ -305,7 +305,7 @@ using UnityEngine;
         {
             // ピンの作成
             _pin = UIManager.CreateEntity<UIPin>(null, "popup_pin");
-            _pin._Position = Const.POPUP_POSITON;
+            _pin._Position = Const.POPUP_POSITION;
             _pin._Position.z = -9.0f;
 
             // アニメーション
