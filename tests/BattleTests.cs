@@ -132,6 +132,10 @@ public class BattleTests : Fresh
 			case CHARACTER_TYPE.Alchemist:
 				Type("wait 1.5");
 				Assert.True(SkillEffect.GetFogActive());
+				// the upper sheet scrolls sideways, the lower one the other way
+				Vector2 upper = GameObject.Find("upper_fog").GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset;
+				Vector2 lower = GameObject.Find("lower_fog").GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset;
+				Assert.True(upper.x > 0 && upper.y == 0 && lower.x == 0 && lower.y > 0);
 				Assert.All(walking, enemy => Assert.True(enemy.Hp < enemy.MaxHp));
 				break;
 			}
@@ -211,6 +215,22 @@ public class BattleTests : Fresh
 		Type("tap " + ScreenPoint(ladder.transform));
 		Assert.Equal(LADDER_STATE.FallDown, ladder.State);
 		Assert.Equal(ENEMY_STATE.FallOff, climber.State);
+
+		// a ladder touched while its blink has it hidden falls in sight
+		System.Func<Ladder> blinking = () => Engine.RootObjects().SelectMany(root => root.GetComponentsInChildren<Ladder>()).FirstOrDefault(each => each.State == LADDER_STATE.Complete && !each.transform.Find("shadow").GetComponent<Renderer>().enabled);
+		for (int i = 0; i < 1000 && blinking() == null; i++) Type("wait 0.02");
+		Ladder blinked = blinking();
+		Renderer shadow = blinked.transform.Find("shadow").GetComponent<Renderer>();
+		Type("tap " + ScreenPoint(blinked.transform));
+		Assert.Equal(LADDER_STATE.FallDown, blinked.State);
+		Assert.True(shadow.enabled && blinked.transform.Find("model").GetComponent<Renderer>().enabled);
+
+		// one reset while hidden, as its line is at a new battle, is whole when it is set up again
+		for (int i = 0; i < 1000 && blinking() == null; i++) Type("wait 0.02");
+		blinked = blinking();
+		blinked.Reset();
+		blinked.SetState(LADDER_STATE.Setup);
+		Assert.True(blinked.transform.Find("shadow").GetComponent<Renderer>().enabled);
 	}
 
 	private static Enemy WaitFor(ENEMY_TYPE type)
@@ -396,6 +416,13 @@ public class BattleTests : Fresh
 		Type("wait 2");
 		Assert.Empty(playing());
 		Assert.True(emitter == null);
+
+		// a pooled effect starts in its begin colour, and a new grid gives new UVs at the same index
+		EffectManager.PlayEffect(new EffectState { _TextureIndex = 1, _BeginColour = Color.red, _EndColour = Color.black });
+		Effect effect = playing()[0];
+		Assert.Equal(Color.red, effect.GetComponent<MeshFilter>().sharedMesh.colors[0]);
+		effect.Reset(new EffectState { _TextureIndex = 1, _SpriteSize = new Vector2(2, 2) });
+		Assert.Equal(new Vector2(0.5f, 1f), effect.GetComponent<MeshFilter>().sharedMesh.uv[0]);
 	}
 
 	[Fact]

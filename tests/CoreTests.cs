@@ -102,15 +102,17 @@ public class GLDrawerTests : Fresh
 		Assert.Equal(new[] { Vector3.zero, Vector3.one, Vector3.zero, Vector3.right, Vector3.one, Vector3.up, Vector3.zero }, GL.Vertices.ToArray());
 
 		GL.Begin(GL.LINES);
-		GLDrawer.DrawCircle(new Vector3(0.5f, 0.5f), 4, 1136f * 0.25f);
+		GLDrawer.DrawCircle(new Vector3(0.5f, 0.5f, 1f), 4, 1136f * 0.25f);
 		Assert.Equal(8, GL.Vertices.Count);
-		Assert.Equal(new Vector3(0.5f, 0.75f), GL.Vertices[0]);
+		Assert.Equal(new Vector3(0.5f, 0.75f, 1f), GL.Vertices[0]);
+		Assert.All(GL.Vertices, vertex => Assert.Equal(1f, vertex.z));
 		Assert.Equal(GL.Vertices[1], GL.Vertices[2]);
 		Assert.Equal(0.5f - 0.25f / (640f / 1136f), GL.Vertices[1].x, 4);
 
 		GL.Begin(GL.LINES);
-		GLDrawer.DrawDottedCircle(new Vector3(0.5f, 0.5f), 3, 100f);
+		GLDrawer.DrawDottedCircle(new Vector3(0.5f, 0.5f, 1f), 3, 100f);
 		Assert.Equal(4, GL.Vertices.Count);
+		Assert.All(GL.Vertices, vertex => Assert.Equal(1f, vertex.z));
 		Assert.Equal(GL.Vertices[2], GL.Vertices[3]);
 	}
 }

@@ -50,6 +50,7 @@ public class MainSceneTests : Fresh
 		Assert.Equal(Text.GetString(202), TextOf("text_themeDesc"));
 		Assert.NotNull(GameObject.Find("Sorceress(Clone)"));
 		Assert.NotNull(GameObject.Find("scenery_theme_3(Clone)"));
+		Assert.All(GameObject.Find("land").GetComponent<MeshFilter>().sharedMesh.normals, normal => Assert.Equal(Vector3.up, normal));
 		Assert.Equal(Color.gray, ((UISprite)UIManager.GetEntity("button_character_3"))._Colour);
 		Assert.Equal(Color.white, ((UISprite)UIManager.GetEntity("button_character_0"))._Colour);
 	}

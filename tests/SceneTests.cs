@@ -103,10 +103,26 @@ public class SceneTests : Fresh
 		Type("resume");
 		Type("wait 1");
 		Assert.Equal(STATE.Pause, logic.State);
+		// the switches turned off and on again: their fade-in plays at full pitch, and a reset during it still changes the music
+		AudioSource[] sources = GameObject.Find("audio").GetComponents<AudioSource>();
+		Type("tap 485 53");
+		Type("tap 585 53");
+		Type("wait 1");
+		Type("tap 585 53");
+		Type("tap 485 53");
+		Assert.Equal(1f, sources[0].pitch);
+		Assert.Equal(1f, sources[1].pitch);
 		Type("tap 320 348");
 		Assert.Equal(0, logic.GameTimer);
 		Assert.Equal(BATTLE_STATE.Intro, logic.BattleState);
 		Assert.True(Shown("img_ready"));
+		Type("wait 1");
+		Assert.Contains("music bgm_ready volume 0.50", ScreenText.Describe());
+		// a change back to the track still playing cancels the change under way
+		Audio.ChangeMusic(AUDIO_MUSIC.Battle);
+		Audio.ChangeMusic(AUDIO_MUSIC.Ready);
+		Type("wait 1");
+		Assert.Contains("music bgm_ready volume 0.50", ScreenText.Describe());
 
 		Type("wait 1");
 		Type("tap 320 300");

@@ -69,6 +69,14 @@ public class UITests : Fresh
 
 		Touch(() => Input.FingerDown(0, new Vector2(320 + 45, 568 + 45)));
 		Assert.Null(UIManager.DownedEntity);
+		Touch(() => Input.FingerUp(0));
+
+		// an odd size moves the whole circle half a pixel: the centre stays midway between top and bottom, and right and left
+		round._Size = new Vector2(101, 101);
+		Engine.Run(0.1f);
+		Vector3[] v = round.GetComponent<MeshFilter>().sharedMesh.vertices;
+		Assert.Equal(v[0].x, (v[9].x + v[25].x) / 2, 5);
+		Assert.Equal(v[0].y, (v[1].y + v[17].y) / 2, 5);
 	}
 
 	[Fact]
@@ -151,6 +159,16 @@ public class UITests : Fresh
 		Vector3[] v = filled.GetComponent<MeshFilter>().sharedMesh.vertices;
 		Assert.Equal(0f, v[0].x, 4);
 		Assert.Equal(100f / 568f, v[1].x, 4);
+
+		// a radial fill of an odd size keeps its centre midway between opposite corners
+		UIFilledSprite radial = UIManager.CreateEntity<UIFilledSprite>(pin, "radial");
+		radial._Size = new Vector2(201, 101);
+		radial._FillType = UI_FILLED_TYPE.Radial;
+		radial._FillAmount = 0.1f;
+		Engine.Run(0.1f);
+		v = radial.GetComponent<MeshFilter>().sharedMesh.vertices;
+		Assert.Equal(v[0].x, (v[3].x + v[5].x) / 2, 5);
+		Assert.Equal(v[0].y, (v[3].y + v[5].y) / 2, 5);
 	}
 
 	[Fact]
@@ -166,6 +184,16 @@ public class UITests : Fresh
 		Assert.Equal("Level : 1\nChoose", style.GetComponent<TextMesh>().text);
 		Assert.True(style.localPosition.x > 0 && style.localPosition.y < 0);
 		Assert.Equal(0.5f, style.GetComponent<TextMesh>().color.a);
+
+		// a wrapped text wraps again at a new size
+		text._Text = "aaa bbb ccc";
+		text._WordwrapWidth = 100;
+		text._IsWordwrap = true;
+		Engine.Frame();
+		Assert.Equal("aaa\nbbb\nccc", text.GetComponent<TextMesh>().text);
+		text._Size = new Vector2(0.5f, 0.5f);
+		Engine.Frame();
+		Assert.Equal("aaa bbb ccc", text.GetComponent<TextMesh>().text);
 	}
 
 	[Fact]

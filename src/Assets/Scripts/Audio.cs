@@ -81,9 +81,9 @@ public class Audio : MonoBehaviour
     public static void ChangeMusic(AUDIO_MUSIC music)
     {
         Initialise();
-        if (_musicClips[music] == _music.clip) { return; }
-        
         _audio.StopCoroutine("ChangeMusicClip");
+        if (_musicClips[music] == _music.clip) { TurnMusic(_isTurnUpMusic); return; }
+        
         _audio.StartCoroutine("ChangeMusicClip", music);
     }
 
@@ -202,6 +202,7 @@ public class Audio : MonoBehaviour
     /// </summary>
     private IEnumerator TurnUpMusic()
     {
+        if (!_isProgressPitch) { _music.pitch = 1; }      // 꺼질 때 0이 된 피치를 되돌린다.
         while (true)
         {
             _music.volume += Time.deltaTime * VOLUME_TUNE_SPEED;
@@ -250,6 +251,7 @@ public class Audio : MonoBehaviour
     /// </summary>
     private IEnumerator TurnUpEffect()
     {
+        if (!_isProgressPitch) { _effect.pitch = 1; }      // 꺼질 때 0이 된 피치를 되돌린다.
         while (true)
         {
             _effect.volume += Time.deltaTime * VOLUME_TUNE_SPEED;
@@ -300,6 +302,7 @@ public class Audio : MonoBehaviour
     /// </summary>
     private IEnumerator ChangeMusicClip(AUDIO_MUSIC music)
     {
+        StopCoroutine("TurnUpMusic");
         yield return StartCoroutine("TurnDownMusic");
 
         _music.Stop();

@@ -67,6 +67,7 @@ public class Effect : MonoBehaviour
 		EffectState.Copy(_State, state);
 		_linkedTransform				= _State._parent;
 		_lastPosition					= Vector3.zero;
+		_lastUVIndex					= -1;
 
 		base.gameObject.SetActive(true);
 		_cachedMeshRenderer.sharedMaterial	= Loader.LoadMaterial("effect", _State._Texture);
@@ -127,7 +128,7 @@ public class Effect : MonoBehaviour
 	/// </summary>
 	private void ResetColour()
 	{
-		_resultColour						= _State._EndColour;
+		_resultColour						= _State._BeginColour;
 
 		switch (_State._ColouringType)
 		{

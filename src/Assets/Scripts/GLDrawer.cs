@@ -62,6 +62,7 @@ public static class GLDrawer
 
             result.x = (p.x * Mathf.Cos(angle) - p.y * Mathf.Sin(angle)) / _aspectRatio;
             result.y = (p.x * Mathf.Sin(angle) + p.y * Mathf.Cos(angle));
+            result.z = 0;
             result += point;
             GL.Vertex(result);
 
@@ -69,6 +70,7 @@ public static class GLDrawer
 
             result.x = (p.x * Mathf.Cos(angle) - p.y * Mathf.Sin(angle)) / _aspectRatio;
             result.y = (p.x * Mathf.Sin(angle) + p.y * Mathf.Cos(angle));
+            result.z = 0;
             result += point;
             GL.Vertex(result);
         }
@@ -88,6 +90,7 @@ public static class GLDrawer
 
             result.x = (p.x * Mathf.Cos(angle) - p.y * Mathf.Sin(angle)) / _aspectRatio;
             result.y = (p.x * Mathf.Sin(angle) + p.y * Mathf.Cos(angle));
+            result.z = 0;
             result += point;
             GL.Vertex(result);
         }

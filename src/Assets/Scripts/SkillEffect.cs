@@ -193,7 +193,7 @@ public class SkillEffect : MonoBehaviour
     	_lowerFogObject.name 					= "lower_fog";
     	_lowerFogObject.transform.parent 		= transform;
     	_lowerFogMesh 							= _lowerFogObject.GetComponent<MeshFilter>().sharedMesh;
-    	_lowerFogMaterial 						= _lowerFogObject.GetComponent<MeshRenderer>().sharedMaterial;
+    	_lowerFogMaterial 						= _lowerFogObject.GetComponent<MeshRenderer>().material;
        	_lowerFogMaterial.SetTextureScale("_MainTex", new Vector2(2.0f, 2.0f));
     	
 		_upperFogObject.SetActive(false);

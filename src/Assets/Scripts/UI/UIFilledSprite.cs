@@ -268,6 +268,9 @@ public sealed class UIFilledSprite : UISprite
         cPreVertices[4] = new Vector3(-halfScaledSize.x, halfScaledSize.y) + offset;
         cPreVertices[5] = new Vector3(0.0f, halfScaledSize.y) + offset;
 
+        //center, mirrored as the rim is
+        cVertices[0] = new Vector3((_lastIsFillUp == true) ? -offset.x : offset.x, offset.y);
+
         //recognise piece
         for (int i = 1; i < 7 - _radialPart; ++i)
         {

@@ -47,6 +47,7 @@ public class UIRound : UIBoard
 		_lastIsButton = _IsButton;
 
 		_cachedCollider.enabled = _lastIsButton;
+		if( _cachedScaledMesh ) UnityEngine.Object.DestroyImmediate( _cachedScaledMesh );
 
 		if( _lastIsButton )
 		{
@@ -181,8 +182,10 @@ public class UIRound : UIBoard
 		Vector3 extent = size * UIVariable._ScreenPerUnit * .5f;
 		Vector3 offset = GetOddAdjustedOffset();
 
+		// centre
+		vertices[0] = offset;
 		// top
-		vertices[1] = new Vector3( 0, extent.y, 0 );
+		vertices[1] = new Vector3( 0, extent.y, 0 ) + offset;
 
 		float degree = 360f / _lastSmoothness;
 		float radian = 0;

@@ -86,7 +86,8 @@ public class UIText : UIBoard
             && _lastAlignment == _Alignment
             && _lastLineSpacing == _LineSpacing
             && _lastWordwrapWidth == _WordwrapWidth
-            && _lastIsWordwrap == _IsWordwrap)
+            && _lastIsWordwrap == _IsWordwrap
+            && !_dirty._IsDirtySize)
         {
             return false;
         }

@@ -36,7 +36,7 @@ using System.Runtime.CompilerServices;
 
             for (int vertexIndex = 0; vertexIndex < VERTCOUNT; vertexIndex++)
             {
-                normals[vertexIndex] = -Vector3.forward;
+                normals[vertexIndex] = isSeeForward ? -Vector3.forward : Vector3.up;
                 colors[vertexIndex] = Color.white;
             }
 

@@ -55,6 +55,7 @@ public class Ladder : UnityEngine.MonoBehaviour
 				break;
 			case LADDER_STATE.Setup:
 				_modelTransform.GetComponent<UnityEngine.Renderer>().enabled = true;
+				_shadowTransform.GetComponent<UnityEngine.Renderer>().enabled = true;
 				gameObject.SetActive(true);
 				_frameworkTransform.gameObject.SetActive(true);
 				break;
@@ -89,6 +90,8 @@ public class Ladder : UnityEngine.MonoBehaviour
         }
 
         GetComponent<UnityEngine.Collider>().enabled = false;
+        _modelTransform.GetComponent<UnityEngine.Renderer>().enabled = true;
+        _shadowTransform.GetComponent<UnityEngine.Renderer>().enabled = true;
 		_state = LADDER_STATE.FallDown;
 		_BuildingProgress = 0f;
         _frameworkTransform.localPosition = new UnityEngine.Vector3(0f, -3f);
